@@ -108,12 +108,12 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case DataFormat.Status.NotSelected:
+                case DataFormat.Status.Common:
                     BeSelected();
                     break;
 
-                case DataFormat.Status.BeSelected:
-                    data.CurrentStatus = DataFormat.Status.NotSelected;
+                case DataFormat.Status.Selected:
+                    data.CurrentStatus = DataFormat.Status.Common;
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
 
@@ -293,7 +293,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = DataFormat.Status.NotSelected;
+            data.CurrentStatus = DataFormat.Status.Common;
             data.MainCurve.Stroke = brush;
         }
 
@@ -368,7 +368,7 @@ namespace Guider
         public void BeSelected()  //Recalculate the curve coordination and -Refresh the curve-Add Panel
         {
             Tools.RemovePanel();
-            data.CurrentStatus = DataFormat.Status.BeSelected;
+            data.CurrentStatus = DataFormat.Status.Selected;
             data.MainCurve.Stroke = data.selectedBrush;
             data.ConnectionLine.Stroke = data.lineBrush;
             data.Remove();
@@ -651,7 +651,7 @@ namespace Guider
 
             // BeSelected redraws the band and re-adds the panel, so it runs only after the curve
             // has been rebuilt.
-            if (tempMeta.CurrentStatus == Status.BeSelected)
+            if (tempMeta.CurrentStatus == Status.Selected)
                 BeSelected();
         }
 

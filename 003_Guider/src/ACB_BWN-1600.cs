@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Input;
-using Tools;
 using System.Xml;
 
 namespace Guider
@@ -72,7 +71,7 @@ namespace Guider
         private void DelButton_Click(object sender, RoutedEventArgs e)
         {
             this.Remove();
-            CurveList.Remove(name);
+            Tools.CurveList.Remove(name);
         }
         public void Remove()
         {
@@ -83,11 +82,11 @@ namespace Guider
         {
             switch(data.CurrentStatus)
             {
-                case Status.UNSELECTED:
+                case Status.Common:
                     BeSelected();
                     break;
-                case Status.SELECTED:
-                    data.CurrentStatus = Status.UNSELECTED;
+                case Status.Selected:
+                    data.CurrentStatus = Status.Common;
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
                     grid.Children.Remove(panel);
@@ -156,23 +155,23 @@ namespace Guider
             switch (Id)
             {
                 case "boxIr":
-                    t.Text = (Tools.Tools.GetNext(Double.Parse(t.Text), IrArray, operate)).ToString();
+                    t.Text = (Tools.GetNext(Double.Parse(t.Text), IrArray, operate)).ToString();
                     break;
                 case "boxTr":
-                    t.Text = (Tools.Tools.GetNext(Double.Parse(t.Text), TrArray, operate)).ToString();
+                    t.Text = (Tools.GetNext(Double.Parse(t.Text), TrArray, operate)).ToString();
                     // With Tr at 0.5 or 1, I2t is forced OFF and its buttons are disabled. The
                     // comparison is on text, so it depends on how the double formats.
                     p.boxI2t.Text = (t.Text == "0.5" || t.Text == "1") ? "OFF" : p.boxI2t.Text;
                     p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (t.Text == "0.5" || t.Text == "1") ? false : true;
                     break;
                 case "boxIsd":
-                    t.Text = (Tools.Tools.GetNext(Double.Parse(t.Text), IsdArray, operate)).ToString();
+                    t.Text = (Tools.GetNext(Double.Parse(t.Text), IsdArray, operate)).ToString();
                     break;
                 case "boxTsd":
                     // "OFF" maps to -1, which is expected as an entry in TsdArray so that stepping
                     // can reach and leave OFF.
                     string tsdStr = (t.Text == "OFF") ? "-1" : t.Text;
-                    string newTsd = Tools.Tools.GetNext(Double.Parse(tsdStr), TsdArray, operate).ToString();
+                    string newTsd = Tools.GetNext(Double.Parse(tsdStr), TsdArray, operate).ToString();
                     t.Text = (newTsd == "-1") ? "OFF": newTsd;
                     // add feature : if Tsd is OFF, set all its following box to disabled
                     p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = p.boxIsd.IsEnabled = p.boxI2t.IsEnabled = (newTsd == "-1") ? false : true;
@@ -180,11 +179,11 @@ namespace Guider
                 case "boxI2t":
                     // I2t is stepped as 0/1 through I2tArray and shown as OFF/ON.
                     string i2tStr = (t.Text == "ON") ? "1" : "0";
-                    t.Text = (Tools.Tools.GetNext(Double.Parse(i2tStr), I2tArray, operate).ToString()=="1") ? "ON" : "OFF";
+                    t.Text = (Tools.GetNext(Double.Parse(i2tStr), I2tArray, operate).ToString()=="1") ? "ON" : "OFF";
                     break;
                 case "boxIi":
                     string iiStr = (t.Text == "OFF") ? "-1" : t.Text;
-                    double newIi = Tools.Tools.GetNext(Double.Parse(iiStr), IiArray, operate);
+                    double newIi = Tools.GetNext(Double.Parse(iiStr), IiArray, operate);
                     p.boxIi.IsEnabled = (newIi == -1) ? false : true;
                     t.Text = (newIi == -1) ? "OFF" : newIi.ToString();
                     break;
@@ -242,7 +241,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = Status.UNSELECTED;
+            data.CurrentStatus = Status.Common;
             data.MainCurve.Stroke = brush;
         }
         public void InitParasFromXml()
@@ -303,8 +302,8 @@ namespace Guider
         }
         public void BeSelected()
         {
-            Tools.Tools.RemovePanel(); //remove old panel
-            data.CurrentStatus = Status.SELECTED;
+            Tools.RemovePanel(); //remove old panel
+            data.CurrentStatus = Status.Selected;
             data.MainCurve.Stroke = data.selectedBrush;
             data.ConnectionLine.Stroke = data.lineBrush;
             // delete previous curve and panel
@@ -328,7 +327,7 @@ namespace Guider
             PointCollection pcBreakIArea = new PointCollection(); // long delay lower boundary
             // Log step covering Ir up to 100000 A in about 500 samples.
             double delta = Math.Log10(100000.0 / Ir) / 500; //try to get range 
-            double DL = Tools.Tools.getDelta(delta, Ir);
+            double DL = Tools.getDelta(delta, Ir);
             // Mapping values: x origin, y origin, pixels per decade of current (5 decades), and
             // pixels per decade of time (6 decades from 0.01 s).
             double[] canvasPara = new double[] { 50, canvas.Height - 20, (canvas.Width - 50) / 5, (canvas.Height - 20) / 6 };
@@ -343,7 +342,7 @@ namespace Guider
             pcBreakLRArea.Add(new Point(1.2 * Ir, lgT));
             for (double x = 1.05 * Ir; x < 100000; x += DL)
             {
-                DL = Tools.Tools.getDelta(delta, x);
+                DL = Tools.getDelta(delta, x);
                 lgT = longFunction(Ir, 0.9 * Tr, 1.1 * x);
                 // The value is capped at lgTvalue and floored at 0.9·longLThresh, so the
                 // inverse-time formula never drops below the floor near large currents.
@@ -370,10 +369,10 @@ namespace Guider
                 if(I2t == 1)
                 {
                     delta = Math.Log10(11 * Ir / Isd) / 200;
-                    DL = Tools.Tools.getDelta(delta, Isd);
+                    DL = Tools.getDelta(delta, Isd);
                     for (double x = 0.9 * Isd; x < 11 * Ir; x += DL)
                     {
-                        DL = Tools.Tools.getDelta(delta, x);
+                        DL = Tools.getDelta(delta, x);
                         double shortT = shortFunction(Ir, lower, 1.1 * x);                  
                         if (x < 9 * Ir)
                         { 
@@ -556,7 +555,7 @@ namespace Guider
             initParasFromControls();
             // redraw curve
             initCurve();
-            if (acb.CurrentStatus == Status.SELECTED)
+            if (acb.CurrentStatus == Status.Selected)
             {
                 BeSelected();
             }

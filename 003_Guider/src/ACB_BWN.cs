@@ -86,11 +86,11 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case DataFormat.Status.CURRENT:
+                case DataFormat.Status.Common:
                     BeSelected();
                     break;
-                case DataFormat.Status.SELECTED:
-                    data.CurrentStatus = DataFormat.Status.CURRENT;
+                case DataFormat.Status.Selected:
+                    data.CurrentStatus = DataFormat.Status.Common;
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
                     grid.Children.Remove(panel);
@@ -257,7 +257,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = DataFormat.Status.CURRENT;
+            data.CurrentStatus = DataFormat.Status.Common;
             data.MainCurve.Stroke = brush;
         }
         #endregion
@@ -328,7 +328,7 @@ namespace Guider
         public void BeSelected()
         {
             Tools.RemovePanel();
-            data.CurrentStatus = DataFormat.Status.SELECTED;
+            data.CurrentStatus = DataFormat.Status.Selected;
             data.MainCurve.Stroke = data.selectedBrush;
             data.ConnectionLine.Stroke = data.lineBrush;
 
@@ -589,7 +589,7 @@ namespace Guider
 
             initParasFromControls();
             initCurve();
-            if (m.CurrentStatus == DataFormat.Status.SELECTED)
+            if (m.CurrentStatus == DataFormat.Status.Selected)
                 BeSelected();
         }
         #endregion

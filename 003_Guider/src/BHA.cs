@@ -78,11 +78,11 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case DataFormat.Status.unselected:
+                case DataFormat.Status.Common:
                     BeSelected();
                     break;
-                case DataFormat.Status.selected:
-                    data.CurrentStatus = DataFormat.Status.unselected;
+                case DataFormat.Status.Selected:
+                    data.CurrentStatus = DataFormat.Status.Common;
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
                     grid.Children.Remove(panel);
@@ -158,7 +158,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = DataFormat.Status.unselected;
+            data.CurrentStatus = DataFormat.Status.Common;
             data.MainCurve.Stroke = brush;
         }
         public void InitParasFromXml()
@@ -198,7 +198,7 @@ namespace Guider
             // Any other curve's panel is dropped first, so only one settings panel is shown at a
             // time.
             Tools.RemovePanel();
-            data.CurrentStatus = DataFormat.Status.selected;
+            data.CurrentStatus = DataFormat.Status.Selected;
             data.MainCurve.Stroke = data.selectedBrush;
             data.ConnectionLine.Stroke = data.lineBrush;
             // The curve is removed and redrawn so the selected curve is drawn on top of the
@@ -503,7 +503,7 @@ namespace Guider
             // The curve is redrawn with the new In before selection, so that BeSelected redraws
             // the updated geometry.
             initCurve();
-            if (m.CurrentStatus == DataFormat.Status.selected)
+            if (m.CurrentStatus == DataFormat.Status.Selected)
             {
                 BeSelected();
             }

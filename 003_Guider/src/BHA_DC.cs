@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Xml;
 using DataFormat;
 using System;
-using Charting;
 
 namespace Guider
 {
@@ -68,11 +67,11 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case Status.isCommon:
+                case Status.Common:
                     BeSelected();
                     break;
-                case Status.isSelected:
-                    data.CurrentStatus = Status.isCommon;                   
+                case Status.Selected:
+                    data.CurrentStatus = Status.Common;                   
                     data.MainCurve.Stroke = this.data.commonBrush;
                     data.ConnectionLine.Stroke = this.data.lineBrush;
                     grid.Children.Remove(panel);
@@ -134,7 +133,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = Status.isCommon;
+            data.CurrentStatus = Status.Common;
             data.MainCurve.Stroke = brush;
         }
 
@@ -157,7 +156,7 @@ namespace Guider
         {
             // Clears any other curve's panel first so only one side panel shows at a time.
             Tools.RemovePanel();
-            data.CurrentStatus = Status.isSelected;
+            data.CurrentStatus = Status.Selected;
             data.MainCurve.Stroke = data.selectedBrush;
             data.ConnectionLine.Stroke = data.lineBrush;
             // Removing and redrawing pushes this curve's visuals above the others on the canvas.
@@ -325,7 +324,7 @@ namespace Guider
             initCurve();
             // Restoring a selected state goes through BeSelected so the panel and brushes match
             // the status.
-            if (bhadc.CurrentStatus == Status.isSelected)
+            if (bhadc.CurrentStatus == Status.Selected)
             {
                 BeSelected();
             }

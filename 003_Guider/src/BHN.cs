@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Xml;
 using DataFormat;
 using System;
-using Charting;
 
 namespace Guider
 {
@@ -59,11 +58,11 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case Status.isCommon:
+                case Status.Common:
                     BeSelected();
                     break;
-                case Status.isSelected:
-                    data.CurrentStatus = Status.isCommon;                   
+                case Status.Selected:
+                    data.CurrentStatus = Status.Common;                   
                     data.MainCurve.Stroke = this.data.commonBrush;
                     data.ConnectionLine.Stroke = this.data.lineBrush;
                     grid.Children.Remove(panel);
@@ -120,7 +119,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = Status.isCommon;
+            data.CurrentStatus = Status.Common;
             data.MainCurve.Stroke = brush;
         }
 
@@ -141,7 +140,7 @@ namespace Guider
         public void BeSelected()
         {
             Tools.RemovePanel();
-            data.CurrentStatus = Status.isSelected;
+            data.CurrentStatus = Status.Selected;
             data.MainCurve.Stroke = data.selectedBrush;
             data.ConnectionLine.Stroke = data.lineBrush;
             data.Remove();
@@ -289,7 +288,7 @@ namespace Guider
             // Only In comes from the panel; Ii stays as read from the XML.
             initParasFromControls();
             initCurve();
-            if (bhn.CurrentStatus == Status.isSelected)
+            if (bhn.CurrentStatus == Status.Selected)
             {
                 BeSelected();
             }

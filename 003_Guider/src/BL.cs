@@ -74,12 +74,12 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case Status.Release:
+                case Status.Common:
                     BeSelected();
                     break;
-                case Status.selected:
+                case Status.Selected:
                     {
-                        data.CurrentStatus = Status.Release;
+                        data.CurrentStatus = Status.Common;
                         data.MainCurve.Stroke = data.commonBrush;
                         data.ConnectionLine.Stroke = data.lineBrush;
                         grid.Children.Remove(panel);
@@ -137,7 +137,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = Status.Release;
+            data.CurrentStatus = Status.Common;
             data.MainCurve.Stroke = brush;
         }
 
@@ -158,7 +158,7 @@ namespace Guider
         {
             // Any other open panel is cleared first, so only one curve is selected at a time.
             Tools.RemovePanel();
-            data.CurrentStatus = Status.selected;
+            data.CurrentStatus = Status.Selected;
             data.MainCurve.Stroke = data.selectedBrush;
             data.ConnectionLine.Stroke = data.lineBrush;
             data.Remove();
@@ -321,7 +321,7 @@ namespace Guider
             initCurve();
             // The curve was redrawn unselected above. BeSelected reapplies the selected stroke and
             // adds the panel back to the grid.
-            if (t.CurrentStatus == Status.selected)
+            if (t.CurrentStatus == Status.Selected)
             {
                 this.BeSelected();
             }

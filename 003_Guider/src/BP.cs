@@ -69,11 +69,11 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case DataFormat.Status.unselected:
+                case DataFormat.Status.Common:
                     BeSelected();
                     break;
-                case DataFormat.Status.selected:
-                    data.CurrentStatus = DataFormat.Status.unselected;
+                case DataFormat.Status.Selected:
+                    data.CurrentStatus = DataFormat.Status.Common;
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
                     grid.Children.Remove(panel);
@@ -143,7 +143,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = DataFormat.Status.unselected;
+            data.CurrentStatus = DataFormat.Status.Common;
             data.MainCurve.Stroke = brush;
         }
         public void InitParasFromXml()
@@ -175,7 +175,7 @@ namespace Guider
         public void BeSelected()
         {
             Tools.RemovePanel();
-            data.CurrentStatus = DataFormat.Status.selected;
+            data.CurrentStatus = DataFormat.Status.Selected;
             data.MainCurve.Stroke = data.selectedBrush;
             data.ConnectionLine.Stroke = data.lineBrush;
             data.Remove();
@@ -325,7 +325,7 @@ namespace Guider
             this.data.CurrentStatus = m.CurrentStatus;
             initParasFromControls();
             initCurve();
-            if (m.CurrentStatus == DataFormat.Status.selected)
+            if (m.CurrentStatus == DataFormat.Status.Selected)
             {
                 BeSelected();
             }

@@ -73,11 +73,11 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case DataFormat.Status.SHRINK:
+                case DataFormat.Status.Common:
                     BeSelected();
                     break;
-                case DataFormat.Status.SELECTED:
-                    data.CurrentStatus = DataFormat.Status.SHRINK;
+                case DataFormat.Status.Selected:
+                    data.CurrentStatus = DataFormat.Status.Common;
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
                     grid.Children.Remove(panel);
@@ -116,7 +116,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = DataFormat.Status.SHRINK;
+            data.CurrentStatus = DataFormat.Status.Common;
             data.MainCurve.Stroke = brush;
         }
 
@@ -142,7 +142,7 @@ namespace Guider
         public void BeSelected()
         {
             Tools.RemovePanel();
-            data.CurrentStatus = DataFormat.Status.SELECTED;
+            data.CurrentStatus = DataFormat.Status.Selected;
             data.MainCurve.Stroke = data.selectedBrush;
             data.ConnectionLine.Stroke = data.lineBrush;
 
@@ -445,7 +445,7 @@ namespace Guider
 
             initParasFromControls();
             initCurve();
-            if (temp.CurrentStatus == DataFormat.Status.SELECTED)
+            if (temp.CurrentStatus == DataFormat.Status.Selected)
             {
                 BeSelected();
             }

@@ -71,11 +71,11 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case DataFormat.Status.FREE:
+                case DataFormat.Status.Common:
                     BeSelected();
                     break;
-                case DataFormat.Status.SELECTED:
-                    data.CurrentStatus = DataFormat.Status.FREE;
+                case DataFormat.Status.Selected:
+                    data.CurrentStatus = DataFormat.Status.Common;
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
                     grid.Children.Remove(panel);
@@ -167,7 +167,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = DataFormat.Status.FREE;
+            data.CurrentStatus = DataFormat.Status.Common;
             data.MainCurve.Stroke = brush;
         }
 
@@ -338,7 +338,7 @@ namespace Guider
         public void BeSelected()
         {
             Tools.RemovePanel();
-            data.CurrentStatus = DataFormat.Status.SELECTED;
+            data.CurrentStatus = DataFormat.Status.Selected;
             data.MainCurve.Stroke = data.selectedBrush;
             data.ConnectionLine.Stroke = data.lineBrush;
             data.Remove();
@@ -520,7 +520,7 @@ namespace Guider
             data.CurrentStatus = m.CurrentStatus;
             initParasFromControls();
             initCurve();
-            if (m.CurrentStatus == DataFormat.Status.SELECTED)
+            if (m.CurrentStatus == DataFormat.Status.Selected)
             {
                 BeSelected();
             }

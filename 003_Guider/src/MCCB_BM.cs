@@ -1,4 +1,3 @@
-using Curve;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,9 +70,9 @@ namespace Guider
             // goes back to the common stroke and hides its panel.
             switch (data.CurrentStatus)
             {
-                case Status.Commom: BeSelected(); break;
-                case Status.Clicked:
-                    data.CurrentStatus = Status.Commom;
+                case Status.Common: BeSelected(); break;
+                case Status.Selected:
+                    data.CurrentStatus = Status.Common;
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
                     grid.Children.Remove(panel);
@@ -184,7 +183,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = Status.Commom;
+            data.CurrentStatus = Status.Common;
             data.MainCurve.Stroke = brush;
         }
 
@@ -238,7 +237,7 @@ namespace Guider
             // Only one curve's panel is shown at a time, so any open panel is closed before this
             // curve's panel is added.
             Tools.RemovePanel();
-            data.CurrentStatus = Status.Clicked;
+            data.CurrentStatus = Status.Selected;
             data.MainCurve.Stroke = data.selectedBrush;
             data.ConnectionLine.Stroke = data.lineBrush;
             // The curve elements are removed and drawn again after the strokes change.
@@ -2311,7 +2310,7 @@ namespace Guider
             initCurve();
             // BeSelected re-adds the panel. It runs only for a saved Clicked state, and it removes
             // any other curve's panel first.
-            if (_meta.CurrentStatus == Status.Clicked)
+            if (_meta.CurrentStatus == Status.Selected)
                 BeSelected();
         }
 

@@ -66,14 +66,14 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case DataFormat.Status.Normal:
+                case DataFormat.Status.Common:
                     {
                         BeSelected();
                         break;
                     }
                 case DataFormat.Status.Selected:
                     {
-                        data.CurrentStatus = DataFormat.Status.Normal;
+                        data.CurrentStatus = DataFormat.Status.Common;
                         data.MainCurve.Stroke = data.commonBrush;
                         data.ConnectionLine.Stroke = data.lineBrush;
                         grid.Children.Remove(panel);
@@ -225,7 +225,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = DataFormat.Status.Normal;
+            data.CurrentStatus = DataFormat.Status.Common;
             data.MainCurve.Stroke = brush;
         }
         //load the ranges and default parameters form xml file

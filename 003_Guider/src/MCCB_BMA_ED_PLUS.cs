@@ -130,7 +130,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);                  //将该UI面板从显示的容器中清除
-            data.CurrentStatus = Status.Unselected;       //修改控件状态
+            data.CurrentStatus = Status.Common;       //修改控件状态
             data.MainCurve.Stroke = brush;
         }
 
@@ -157,11 +157,11 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case Status.Unselected:                                                                     //未被选中
+                case Status.Common:                                                                     //未被选中
                     BeSelected();
                     break;
                 case Status.Selected:                                                                       //已经被选中
-                    data.CurrentStatus = Status.Unselected;                                                 //恢复状态
+                    data.CurrentStatus = Status.Common;                                                 //恢复状态
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
                     grid.Children.Remove(panel);                                                            //界面删除

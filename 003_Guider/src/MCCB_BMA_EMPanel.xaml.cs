@@ -1,7 +1,6 @@
 using System.Data.OleDb;
 using System.Windows;
 using System.Windows.Controls;
-using Curve;
 
 namespace Guider
 {

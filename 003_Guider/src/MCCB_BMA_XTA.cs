@@ -1,4 +1,3 @@
-using Curve;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,11 +72,11 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case DataFormat.Status.Unselected:
+                case DataFormat.Status.Common:
                     BeSelected();
                     break;
                 case DataFormat.Status.Selected:
-                    data.CurrentStatus = DataFormat.Status.Unselected;
+                    data.CurrentStatus = DataFormat.Status.Common;
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
                     grid.Children.Remove(panel);
@@ -129,7 +128,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = DataFormat.Status.Unselected;
+            data.CurrentStatus = DataFormat.Status.Common;
             data.MainCurve.Stroke = brush;
         }
 

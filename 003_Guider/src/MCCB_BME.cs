@@ -92,11 +92,11 @@ namespace Guider
         {            
             switch (data.CurrentStatus)
             {
-                case Status.Unselected:
+                case Status.Common:
                     BeSelected();
                     break;
                 case Status.Selected:
-                    data.CurrentStatus = Status.Unselected;
+                    data.CurrentStatus = Status.Common;
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
                     grid.Children.Remove(panel);
@@ -216,7 +216,7 @@ namespace Guider
         public void RemovePanel(System.Windows.Media.Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = Status.Unselected;
+            data.CurrentStatus = Status.Common;
             data.MainCurve.Stroke = brush;
         }
 

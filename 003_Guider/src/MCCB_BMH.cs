@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using Guider.DataFormat;
+using DataFormat;
 
 namespace Guider
 {
@@ -76,13 +76,13 @@ namespace Guider
             switch (data.CurrentStatus)
             {
                 //可以被选中
-                case Status.Default:
+                case Status.Common:
                     BeSelected();
                     break;
                 // Clicking a selected curve deselects it: the default brushes return and its panel
                 // is closed.
                 case Status.Selected:
-                    data.CurrentStatus = Status.Default;
+                    data.CurrentStatus = Status.Common;
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
                     grid.Children.Remove(panel);
@@ -171,7 +171,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = Status.Default;
+            data.CurrentStatus = Status.Common;
             data.MainCurve.Stroke = brush;
         }
 

@@ -82,11 +82,11 @@ namespace Guider
         {
             switch (data.CurrentStatus)
             {
-                case Status.Commom:
+                case Status.Common:
                     BeSelected();
                     break;
                 case Status.Selected:
-                    data.CurrentStatus = Status.Commom;
+                    data.CurrentStatus = Status.Common;
                     
                     data.MainCurve.Stroke = data.commonBrush;
                     data.ConnectionLine.Stroke = data.lineBrush;
@@ -174,7 +174,7 @@ namespace Guider
         public void RemovePanel(Brush brush)
         {
             grid.Children.Remove(panel);
-            data.CurrentStatus = Status.Commom;
+            data.CurrentStatus = Status.Common;
             data.MainCurve.Stroke = brush;
         }
 

@@ -1,4 +1,3 @@
-using Curve;
 using System;
 using System.Collections.Generic;
 using System.Linq;
