@@ -97,7 +97,7 @@ namespace Guider
         void DelButton_Click(object sender, RoutedEventArgs e)
         {
             this.Remove();
-            Tools.CurveList.Remove(this.name);
+            Tools.RemoveCurve(this);
         }
         public void Remove()
         {

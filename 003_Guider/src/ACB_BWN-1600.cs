@@ -27,10 +27,9 @@ namespace Guider
         // curve type
         int curveType;
         /// <summary>
-        /// Floor for the long-delay band times. 1.1 holds until the curve type is first changed,
-        /// and from then on it stays 0.5.
+        /// Floor for the long-delay band times, 0.5 for every curve type.
         /// </summary>
-        double longLThresh = 1.1;
+        double longLThresh = 0.5;
         double[] newTrs = new double[]{0.5, 1,2,4,8,12,16,20,24};
 
         ACB_Panel p;
@@ -71,7 +70,7 @@ namespace Guider
         private void DelButton_Click(object sender, RoutedEventArgs e)
         {
             this.Remove();
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
         }
         public void Remove()
         {
@@ -199,8 +198,7 @@ namespace Guider
         private void ComoBox_SelectionChanged(Object sender, SelectionChangedEventArgs e)
         {
             curveType = p.curveCombox.SelectedIndex;
-            // From here on the long-delay floor is 0.5 s for every type, including switching back
-            // to the default.
+            // The long-delay floor is 0.5 s for every type.
             longLThresh = 0.5;
             switch (curveType)
             {

@@ -31,7 +31,7 @@ namespace Guider
         private double[] I2tArray;
         private double[] IiArray;
 
-        private double longLThresh = 1.1;
+        private double longLThresh = 0.5;
         private double[] oldTrs = { 5, 10, 20, 29, 41, 83, 125, 167, 250 };
         private double[] newTrs = { 0.5, 1, 2, 4, 8, 12, 16, 20, 24 };
 
@@ -74,7 +74,7 @@ namespace Guider
             Remove();
             // Only this handler removes the entry from Tools.CurveList; Remove by itself leaves it
             // there.
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
 
         }
         public void Remove()

@@ -58,9 +58,9 @@ namespace Guider
         private void DelButton_Click(object sender, RoutedEventArgs e)
         {
             Remove();
-            // Removal from the drawing happens first, then the entry under this name leaves the
-            // shared list.
-            Tools.CurveList.Remove(name);
+            // Removal from the drawing happens first, then this curve's entry leaves the shared
+            // list.
+            Tools.RemoveCurve(this);
         }
         public void Remove()
         {

@@ -48,8 +48,8 @@ namespace Guider
         void DelButton_Click(object sender, RoutedEventArgs e)
         {
             Remove();
-            // Drops this curve from the shared list by name, so names must be unique there.
-            Tools.CurveList.Remove(name);
+            // Drops this curve's entry from the shared list.
+            Tools.RemoveCurve(this);
         }
 
         public void Remove() 

@@ -44,7 +44,7 @@ namespace Guider
         void DelButton_Click(object sender, RoutedEventArgs e)
         {
             Remove();
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
         }
 
         public void Remove() 

@@ -59,7 +59,7 @@ namespace Guider
             // The curve also has to be dropped from Tools.CurveList, or it would still be treated
             // as present after leaving the chart.
             Remove();
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
         }
         public void Remove()
         {
@@ -237,11 +237,11 @@ namespace Guider
             PathFigure fig = new PathFigure();
             fig.StartPoint = pts[0];
             // These indices are tied to the exact order of pts15 and pts30. For pts15, points 1–9
-            // and 16 onward get Bezier segments, points 10 and 12–14 get straight lines, and point
-            // 11 gets an arc. For pts30, points 1–9 and 14 onward get Beziers and 10–12 get lines.
-            // The -1 entries match no index, so pts30 draws no arc. Adding or removing a point
-            // means updating this table.
-            int[] temp = IN < 60 ? new int[] { 9, 15, 10, 10, 12, 14, 11, -1 } : new int[] { 9, 13, -1, -1, 10, 12, -1, -1 };
+            // and 16 onward get Bezier segments, points 10 and 12–14 get straight lines, and points
+            // 11 and 15 get arcs. For pts30, points 1–9 and 14 onward get Beziers, 10–12 get lines
+            // and 13 gets an arc. The -1 entries match no index. Adding or removing a point means
+            // updating this table.
+            int[] temp = IN < 60 ? new int[] { 9, 15, 10, 10, 12, 14, 11, 15 } : new int[] { 9, 13, -1, -1, 10, 12, 13, -1 };
             for (int i = 1; i < pts.Count; i++)
             {
                 if ((i <= temp[0]) || (i > temp[1]))
@@ -259,8 +259,8 @@ namespace Guider
                 {
                     ArcSegment arc = new ArcSegment();
                     arc.Point = pts[i];
-                    // Only the pts15 layout reaches this branch. The radius is log10(5) decades of
-                    // the time axis in pixels, and it is used for both axes.
+                    // The radius is log10(5) decades of the time axis in pixels for pts15 and
+                    // log10(100) for pts30, and it is used for both axes.
                     double r = IN < 60 ? Math.Log10(5) : Math.Log10(100);
                     arc.Size = new Size(r * para[3], r * para[3]);
                     // Point 11 is where the upper curve steps down from 0.2 s to 0.03 s at 10·In.

@@ -56,7 +56,7 @@ namespace Guider
         private void DelButton_Click(object sender, RoutedEventArgs e)
         {
             Remove();
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
         }
         public void Remove()
         {

@@ -52,12 +52,12 @@ namespace Guider
         }
 
         /// <summary>
-        /// The curve is removed from the display and from Tools.CurveList by its name.
+        /// The curve is removed from the display and its entry from Tools.CurveList.
         /// </summary>
         private void DelButton_Click(object sender, RoutedEventArgs e)
         {
             Remove();
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
         }
 
         public void Remove()

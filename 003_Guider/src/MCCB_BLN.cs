@@ -58,7 +58,7 @@ namespace Guider
         private void DelButton_Click(object sender, RoutedEventArgs e)
         {
             Remove();
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
         }
 
         public void Remove()
@@ -360,7 +360,7 @@ namespace Guider
             Point end = new Point();
 
             // Ii is held in amperes only while the curve is built and is divided back at the end,
-            // so GetFormattedParas prints it as a multiple of In.
+            // so the field stays a multiple of In between calls.
             Ii *= In;
             List<Point> clonelist = list;
             int na = int.Parse(alias.Split('-')[2]);
@@ -528,7 +528,8 @@ namespace Guider
 
         public FormattedText GetFormattedParas()
         {
-            var p = string.Format("{0,-18}: In={1}A, Ii={2}In", alias, In, Ii);
+            // The Ii chosen in the panel, in the unit its label shows.
+            var p = string.Format("{0,-18}: In={1}A, Ii={2}{3}", alias, In, this.p.boxIi.Text, this.p.labelIis.Content);
             return new FormattedText(p, System.Globalization.CultureInfo.GetCultureInfo(MLanguage.CurrentLang), FlowDirection.LeftToRight, new Typeface("Arial"), 18, Brushes.Black);
         }
 

@@ -49,13 +49,13 @@ namespace Guider
         }
 
         /// <summary>
-        /// Deleting removes both the panel and the drawn curve, then drops the entry keyed by name
-        /// from the shared list.
+        /// Deleting removes both the panel and the drawn curve, then drops this curve's entry from
+        /// the shared list.
         /// </summary>
         private void DelButton_Click(object sender, RoutedEventArgs e)
         {
             this.Remove();
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
         }
 
         public void Remove()
@@ -1389,11 +1389,7 @@ namespace Guider
                 }
                 else
                 {
-                    // This variant overwrites the last kept point with the capped one instead of
-                    // appending it. The edge therefore loses a point rather than gaining one. If
-                    // the first point is already above 800 A, i - 1 is -1 and the assignment
-                    // throws.
-                    points[i - 1] = new Point(800, top[i].Y);
+                    points.Add(new Point(800, top[i].Y));
                     break;
                 }
             }
@@ -1543,8 +1539,6 @@ namespace Guider
                                         new Point(1.54*Ir,1200),    //  20min
                                         new Point(2*Ir,360),//  6min
                                         new Point(2.87*Ir,120),     //  2min
-                                        new Point(3.81*Ir,60),      //  1min
-                                        new Point(5.44*Ir,30),
                                         new Point(3.81*Ir,60),      //  1min
                                         new Point(5.44*Ir,30),      //  30s
                                         new Point(9.8*Ir,10),       //  10s

@@ -52,7 +52,7 @@ namespace Guider
         void DelButton_Click(object sender, RoutedEventArgs e)
         {
             Remove();
-            Tools.CurveList.Remove(this.name);
+            Tools.RemoveCurve(this);
         }
 
         public void Remove()

@@ -120,7 +120,7 @@ namespace Guider
         private void DelButton_Click(object sender, RoutedEventArgs e)
         {
             this.Remove();
-            Tools.CurveList.Remove(this.name);
+            Tools.RemoveCurve(this);
         }
         public void Remove()
         {
@@ -530,7 +530,7 @@ namespace Guider
             // Alias is saved as given at construction, not as edited in boxId.
             return new MCCB_BMA_ED_1250_PLUSMeta()
             {
-                Type = "MCCB_BMA_ED",
+                Type = "MCCB_BMA_ED_1250_PLUS",
                 Name = name,
                 Alias = aliasOrg,
                 In = p.boxIn.Text,

@@ -76,7 +76,7 @@ namespace Guider
             Remove();
             // Drops the curve from the shared list after its visuals are gone, so a deleted curve
             // is no longer saved or selected.
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
         }
 
         public void Remove()

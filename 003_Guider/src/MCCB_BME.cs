@@ -80,7 +80,7 @@ namespace Guider
         void DelButton_Click(object sender, RoutedEventArgs e)
         {
             Remove();
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
         }
 
         public void Remove()
@@ -303,9 +303,8 @@ namespace Guider
             Point tmpP1, tmpP2;
             tmpP1 = new Point();
             tmpP2 = new Point();
-            // initCurve converts the multiples into amperes and restores them at the end, so it
-            // must run only once per load of the settings; a second call without
-            // initParasFromControls would scale Ir, Isd and Ii twice.
+            // initCurve converts the multiples into amperes and restores them at the end, so the
+            // fields hold the panel's settings between calls.
             Ir = customizedIrA ? Ir : Ir * In; // All Unit in A
             Isd = Isd * Ir;
             Ii = Ii * In;
@@ -427,10 +426,9 @@ namespace Guider
             }
 
             // Turns the values back into multiples (Isd per Ir, Ir and Ii per In) so the panel and
-            // GetFormattedParas show settings, not amperes. This undoes the step above only when
-            // customizedIrA is false.
+            // GetFormattedParas show settings, not amperes. An Ir set in amperes stays in amperes.
             Isd = Isd / Ir;
-            Ir = Ir / In;
+            Ir = customizedIrA ? Ir : Ir / In;
             Ii = Ii / In;
             // pc1 must hold at least 30 points here, or this index throws.
             tmpP1 = pc1[rand.Next(10, 30)];
@@ -499,8 +497,8 @@ namespace Guider
 
         public FormattedText GetFormattedParas()
         {
-            string text = string.Format("{0,-18}: In={1}A, Ir={2}In, Tr={3}s, Isd={4}Ir, Tsd={5}s, I2t={6}, Ii={7}In", alias, In, Ir, Tr, Isd, Tsd,
-                I2t == 1 ? "ON" : "OFF", Ii);
+            string text = string.Format("{0,-18}: In={1}A, Ir={2}{8}, Tr={3}s, Isd={4}Ir, Tsd={5}s, I2t={6}, Ii={7}In", alias, In, Ir, Tr, Isd, Tsd,
+                I2t == 1 ? "ON" : "OFF", Ii, p.Ir_Unit.Content);
             return new FormattedText(text, System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), FlowDirection.LeftToRight,
                 new Typeface("Arial"), 18, Brushes.Black);
         }

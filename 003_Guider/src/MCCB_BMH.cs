@@ -59,10 +59,9 @@ namespace Guider
         
         private void DelButton_Click(object sender, RoutedEventArgs e)
         {
-            // The visuals and panel are removed before the curve is dropped from Tools.CurveList
-            // by name.
+            // The visuals and panel are removed before the curve is dropped from Tools.CurveList.
             Remove();
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
         }
 
         public void Remove()
@@ -486,8 +485,8 @@ namespace Guider
             };
             List<Point> topRight = new List<Point>
             {
-                new Point(1.81 * In , 1800)  ,
                 new Point(2.24 * In , 1200)  ,
+                new Point(1.81 * In , 1800)  ,
                 new Point(1.3 * In , 3600)   ,
                 new Point(1.22 * In , 7200)  
             };
@@ -853,7 +852,7 @@ namespace Guider
             // shown. The alias is saved in full, not in its four-part display form.
             return new BMHMeta
             {
-                Type = "MCCB_BM",
+                Type = "MCCB_BMH",
                 Name = name,
                 Alias = aliasOrg,
                 In = p.boxIn.Text,

@@ -69,7 +69,7 @@ namespace Guider
         void DelButton_Click(object sender, RoutedEventArgs e)
         {
             Remove();
-            Tools.CurveList.Remove(name);
+            Tools.RemoveCurve(this);
         }
 
         public void Remove()
@@ -655,18 +655,8 @@ namespace Guider
 
         public FormattedText GetFormattedParas()
         {           
-            string IiUnit = "In";
-            string IiStr = Ii.ToString();
-            // When the unit label shows the localized unit, the raw box text is shown in place of
-            // Ii as a multiple of In. This relies on string equality between the label content and
-            // the lookup result.
-            if (p.labelIis.Content == MLanguage.GetString("s0018"))
-            {
-                IiUnit = MLanguage.GetString("s0018");
-                IiStr = p.boxIi.Text;
-            }
-
-            String paras = String.Format("{0,-18}: In={1}A, Ii={2}{3}", alias, In, IiStr, IiUnit);
+            // The Ii chosen in the panel, in the unit its label shows.
+            String paras = String.Format("{0,-18}: In={1}A, Ii={2}{3}", alias, In, p.boxIi.Text, p.labelIis.Content);
 
             FormattedText formattedParas = new FormattedText( paras, 
                System.Globalization.CultureInfo.GetCultureInfo(MLanguage.CurrentLang), 

@@ -558,7 +558,7 @@ namespace Guider
             string key = string.Format("{0}{1}{2}{3}{4}", nameArr);
             string alias = string.Format("{0}-{1}-{2}-{3}-{4}", aliasArr);
 
-            XmlNode node = Tools.getXmlNode("curveName.xml", string.Format("//class5[name='{0}']", key));
+            XmlNode node = Tools.getXmlNode(AppDomain.CurrentDomain.BaseDirectory + "curveName.XML", string.Format("//class5[name='{0}']", key));
 
             string curveStr = Tools.getAttribute(node, "curve");
             Type curveType = Type.GetType(curveStr);

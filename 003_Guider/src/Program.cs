@@ -22,7 +22,7 @@ namespace Guider
             {
                 StartUrl.LoadPath = files.First();
             }
-            app.Run();            
+            app.Run(window);            
         }
     }
     public static class StartUrl

@@ -40,6 +40,14 @@ namespace Guider
             Brushes.SlateGray 
         };
         public static Dictionary<string, ICurve> CurveList = new Dictionary<string,ICurve>();
+        /// <summary>
+        /// Drops the entry that holds curve: a second copy of a breaker is kept under its key plus
+        /// "_" and a Guid, so the curve's name alone does not find it.
+        /// </summary>
+        public static void RemoveCurve(ICurve curve)
+        {
+            CurveList.Remove(CurveList.First(item => item.Value == curve).Key);
+        }
         public static void RemovePanel( )
         {
             var i = 0;
