@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Guider
@@ -9,7 +11,8 @@ namespace Guider
         public static object Import(String fileName)
         {
             object source = null;
-            FileStream fsr = new FileStream(fileName, FileMode.Open);
+            // The bytes are inverted back in memory, so the file itself is only read.
+            MemoryStream fsr = new MemoryStream(File.ReadAllBytes(fileName));
             Byte b;
             for (int i = 0; i < fsr.Length; ++i)
             {
@@ -20,6 +23,7 @@ namespace Guider
             }
             fsr.Seek(0, SeekOrigin.Begin);
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SavedSetBinder();
             try
             {
                 source = bf.Deserialize(fsr);
@@ -52,6 +56,24 @@ namespace Guider
             }
             fsw.Flush();
             fsw.Close();
+        }
+    }
+
+    /// <summary>
+    /// Lets Import bring back only what Export writes: the dictionary of curves, their metas and
+    /// their status. Any other type stops the import.
+    /// </summary>
+    class SavedSetBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            Type item = type != null && type.IsArray ? type.GetElementType() : type;
+            if (item != null && (typeof(IMeta).IsAssignableFrom(item) || item == typeof(DataFormat.Status)
+                || item == typeof(Dictionary<string, Object>) || item == typeof(KeyValuePair<string, Object>)
+                || item == EqualityComparer<string>.Default.GetType()))
+                return type;
+            throw new SerializationException("Not a saved set: " + typeName);
         }
     }
 }

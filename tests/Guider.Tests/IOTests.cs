@@ -37,4 +37,28 @@ public class IOTests
         Assert.Equal("not a saved set", File.ReadAllText(path));
         File.Delete(path);
     }
+
+    [Fact]
+    public void ASavedSetThatHoldsOtherTypesIsRefused()
+    {
+        var saved = new Dictionary<string, Object> { { "MCBBLC16", new Version(1, 0) } };
+        string path = Path.GetTempFileName();
+
+        IO.Export(saved, path);
+
+        Assert.Null(IO.Import(path));
+        File.Delete(path);
+    }
+
+    [Fact]
+    public void AFileThatAnotherProgramHoldsOpenForReadingIsImported()
+    {
+        var saved = new Dictionary<string, Object> { { "MCBBLC16", new BLMeta { Type = "BL", Name = "MCBBLC16", In = "16" } } };
+        string path = Path.GetTempFileName();
+        IO.Export(saved, path);
+
+        using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            Assert.Equal(saved, IO.Import(path));
+        File.Delete(path);
+    }
 }
