@@ -21,7 +21,7 @@ namespace Table2Excel
         /// <param name="strPath">Excel文件物理路径</param>
         public ExcelWriter(string strPath)
         {
-            writer = new FileStream(strPath, FileMode.OpenOrCreate);
+            writer = new FileStream(strPath, FileMode.Create);
         }
         /// <summary>
         /// 写入文件

@@ -57,12 +57,27 @@ namespace Table2Excel
                 ((_Workbook)workbook).Close(oMissing, oMissing, oMissing);
                 app.Quit();
             }
+            catch
+            {
+                // A failure part way, such as a sheet name Excel refuses, still closes the
+                // workbook unsaved and quits Excel before the error goes on.
+                if (workbook != null)
+                    ((_Workbook)workbook).Close(false, oMissing, oMissing);
+                if (app != null)
+                    app.Quit();
+                throw;
+            }
             finally
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(worksheet);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(sheets);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(workbook);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
+                // Only what was created is released, so the first error is the one that is seen.
+                if (worksheet != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(worksheet);
+                if (sheets != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(sheets);
+                if (workbook != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(workbook);
+                if (app != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
 
                 worksheet = null;
                 sheets = null;

@@ -36,6 +36,19 @@ public class Table2ExcelTests
     }
 
     [Fact]
+    public void ExcelWriterReplacesALongerFileThatWasThere()
+    {
+        string path = Path.GetTempFileName();
+        File.WriteAllBytes(path, new byte[100]);
+        var writer = new ExcelWriter(path);
+        writer.BeginWrite();
+        writer.EndWrite();
+
+        Assert.Equal(12 + 4, new FileInfo(path).Length);
+        File.Delete(path);
+    }
+
+    [Fact]
     public void TransformSavesTheColumnNamesAndTheRowsBelowThem()
     {
         var table = new DataTable();
