@@ -121,10 +121,12 @@ namespace Guider
         /// </summary>
         private void settingLanguage()
         {
-            bool autoLang = true;
-            bool.TryParse(Xseec.Tools.GetConfig("AutoLang"), out autoLang);
+            bool autoLang;
+            // A missing or unreadable AutoLang, or a missing DefaultLang, keeps the automatic language.
+            if (!bool.TryParse(Xseec.Tools.GetConfig("AutoLang"), out autoLang))
+                autoLang = true;
             //如果是自动获取语言
-            var lang = autoLang ? MLang.MLanguage.CurrentLang : Xseec.Tools.GetConfig("DefaultLang");
+            var lang = autoLang ? MLang.MLanguage.CurrentLang : Xseec.Tools.GetConfig("DefaultLang") ?? MLang.MLanguage.CurrentLang;
             //设置当前语言
             Thread.CurrentThread.CurrentCulture = new CultureInfo(lang);
 
@@ -201,8 +203,8 @@ namespace Guider
             newPoint.X = newPoint.X <= 0 ? newPoint.X : 0;
             newPoint.Y = newPoint.Y <= 0 ? newPoint.Y : 0;
 
-            double viewPortWidth = this.scrollViewer1.ViewportWidth - canvas1.Width * scale;
-            double viewPortHeight = this.scrollViewer1.ViewportHeight - canvas1.Height * scale;
+            double viewPortWidth = this.scrollViewer1.ViewportWidth - canvas1.Width;
+            double viewPortHeight = this.scrollViewer1.ViewportHeight - canvas1.Height;
             newPoint.X = newPoint.X >= viewPortWidth ? newPoint.X : viewPortWidth;
             newPoint.Y = newPoint.Y >= viewPortHeight ? newPoint.Y : viewPortHeight;
 
@@ -579,7 +581,8 @@ namespace Guider
                     var curve = Activator.CreateInstance(curveType, new object[] { key, alias, canvas1, grid1 }) as ICurve;
 
                     Guid newKey = Guid.NewGuid();
-                    Tools.CurveList.Add(key + "_" + newKey.ToString(), curve);
+                    key = key + "_" + newKey.ToString();
+                    Tools.CurveList.Add(key, curve);
                 }
             }
 
@@ -731,6 +734,7 @@ namespace Guider
             BitmapImage image = new BitmapImage();
 
             encoder.Save(ms);
+            ms.Position = 0;
 
             image.BeginInit();
             image.StreamSource = ms;
@@ -747,7 +751,7 @@ namespace Guider
                 dc2.Close();
 
                 try { pd.PrintVisual(dv2, "curve"); }
-                catch { }
+                catch (Exception ex) { MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK); }
 
                 ms.Dispose();
             }

@@ -20,6 +20,8 @@ namespace Print
             var bitmapImage = new BitmapImage();
             var tempStream = new MemoryStream();
             pngEncoder.Save(tempStream);
+            // The image is read from the start of the stream, not from where the encoder ended.
+            tempStream.Position = 0;
 
             //Set image
             bitmapImage.BeginInit();
