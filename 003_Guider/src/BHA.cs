@@ -511,7 +511,7 @@ namespace Guider
         }
         private void initParasFromControls()
         {
-            In = Double.Parse(p.boxIn.Text);
+            In = Tools.GetNumber(p.boxIn, In);
         }
 
         public FormattedText GetFormattedParas()

@@ -318,8 +318,7 @@ namespace Guider
             p.boxIn.Text = bhadc.In;
             p.boxIi.Text = bhadc.Ii;
             data.CurrentStatus = bhadc.CurrentStatus;
-            // Only In is read back from the panel; Ii stays as loaded from the XML, so an Ii typed
-            // into the box is drawn only after a reload that sets it elsewhere.
+            // In and Ii are read back from the restored boxes.
             initParasFromControls();
             initCurve();
             // Restoring a selected state goes through BeSelected so the panel and brushes match
@@ -332,7 +331,8 @@ namespace Guider
 
         private void initParasFromControls()
         {
-            this.In = Double.Parse(p.boxIn.Text);
+            this.In = Tools.GetNumber(p.boxIn, this.In);
+            this.Ii = Tools.GetNumber(p.boxIi, this.Ii);
         }
 
         public FormattedText GetFormattedParas()

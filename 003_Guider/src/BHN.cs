@@ -296,7 +296,7 @@ namespace Guider
 
         private void initParasFromControls()
         {
-            this.In = Double.Parse(p.boxIn.Text);
+            this.In = Tools.GetNumber(p.boxIn, this.In);
         }
 
         public FormattedText GetFormattedParas()

@@ -315,8 +315,7 @@ namespace Guider
             p.boxIn.Text = t.In;
             p.boxIi.Text = t.Ii;
             data.CurrentStatus = t.CurrentStatus;
-            // Only In is re-read from the panel. Ii keeps the value already held, although its box
-            // shows the restored text.
+            // In and Ii are read back from the restored boxes.
             initParasFromControls();
             initCurve();
             // The curve was redrawn unselected above. BeSelected reapplies the selected stroke and
@@ -329,7 +328,8 @@ namespace Guider
 
         void initParasFromControls()
         {
-            In = Double.Parse(p.boxIn.Text);
+            In = Tools.GetNumber(p.boxIn, In);
+            Ii = Tools.GetNumber(p.boxIi, Ii);
         }
 
         public System.Windows.Media.FormattedText GetFormattedParas()

@@ -319,8 +319,8 @@ namespace Guider
         {
             BPMeta m = (BPMeta)meta;
             this.p.boxIn.Text = m.In;
-            // The restored Ii text goes back into the box, but initParasFromControls reads only
-            // In, so the Ii field stays as loaded from XML.
+            // The restored Ii text goes back into the box, and initParasFromControls reads it back
+            // with In.
             this.p.boxIi.Text = m.Ii;
             this.data.CurrentStatus = m.CurrentStatus;
             initParasFromControls();
@@ -333,7 +333,8 @@ namespace Guider
         }
         private void initParasFromControls()
         {
-            In = Double.Parse(p.boxIn.Text);
+            In = Tools.GetNumber(p.boxIn, In);
+            Ii = Tools.GetNumber(p.boxIi, Ii);
         }
 
         public FormattedText GetFormattedParas()

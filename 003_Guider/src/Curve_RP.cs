@@ -456,7 +456,7 @@ namespace Guider
         /// </summary>
         private void initParasFromControls()
         {
-            In = double.Parse(p.boxIn.Text);
+            In = Tools.GetNumber(p.boxIn, In);
 
         }
 

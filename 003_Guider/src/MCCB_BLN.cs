@@ -126,7 +126,7 @@ namespace Guider
         }
         private void initParasFromControls()
         {
-            In = double.Parse(p.boxIn.Text);
+            In = Tools.GetNumber(p.boxIn, In);
             Ii = double.Parse(p.boxIi.Text);
         }
         public int IN
@@ -353,8 +353,12 @@ namespace Guider
         public void initCurve()
         {
             // The list is reloaded first because the insert and the rescaling below rewrite list
-            // in place; clonelist is the same object, not a copy.
+            // in place; clonelist is the same object, not a copy. The reload also resets In and
+            // Ii to the file values, so the values set in the panel are kept across it.
+            double heldIn = In, heldIi = Ii;
             InitParasFromXml();
+            In = heldIn;
+            Ii = heldIi;
 
             Point start = new Point();
             Point end = new Point();

@@ -2312,7 +2312,7 @@ namespace Guider
         {
             // The box holds Ir when an Ir list exists and Ii otherwise, matching how initPanel
             // bound the stepper.
-            In = double.Parse(p.boxIn.Text);
+            In = Tools.GetNumber(p.boxIn, In);
             if (IrArray != null)
                 strIr = p.boxIi.Text;
             else

@@ -360,7 +360,7 @@ namespace Guider
         }
         void initParasFromControls()
         {
-            In = Double.Parse(p.boxIn.Text);
+            In = Tools.GetNumber(p.boxIn, In);
         }
         public System.Windows.Media.FormattedText GetFormattedParas()
         {

@@ -882,8 +882,9 @@ namespace Guider
         #region 备选功能
         private void initParasFromControls()
         {
-            // In must parse as a number. Only the active setting, Ir or Ii, takes the box text.
-            In = double.Parse(p.boxIn.Text);
+            // In keeps its value when its box holds no number. Only the active setting, Ir or Ii,
+            // takes the box text.
+            In = Tools.GetNumber(p.boxIn, In);
             if (strIr != null)
                 strIr = p.boxIi.Text;
             else

@@ -141,8 +141,9 @@ namespace Guider
 
         private void initParasFromControls()
         {
-            // In and Ii are read back from the text boxes. Unparseable text throws here.
-            this.In = Double.Parse(p.boxIn.Text);
+            // In and Ii are read back from the text boxes. An In box without a number keeps In;
+            // unparseable Ii text throws here.
+            this.In = Tools.GetNumber(p.boxIn, this.In);
             this.Ii = Double.Parse(p.boxIi.Text);
         }
 
@@ -452,8 +453,12 @@ namespace Guider
         {
             // The XML is reloaded on every redraw because the steps below overwrite list in place
             // (splicing, scaling, pixel conversion). Without a fresh load, a second call would
-            // scale and log-transform points that are already in pixels.
+            // scale and log-transform points that are already in pixels. The reload also resets
+            // In and Ii to the file values, so the values set in the panel are kept across it.
+            double heldIn = In, heldIi = Ii;
             InitParasFromXml();
+            In = heldIn;
+            Ii = heldIi;
 
             Point p0 = new Point();
             Point p1 = new Point();

@@ -102,6 +102,19 @@ namespace Guider
             return new ImageBrush(image);
         }
 
+        /// <summary>
+        /// The number in box, or held when box holds none, such as the empty text of a cleared In
+        /// box saved in a set; held then goes back into box, so box, curve and the next save agree.
+        /// </summary>
+        public static double GetNumber(System.Windows.Controls.TextBox box, double held)
+        {
+            double value;
+            if (double.TryParse(box.Text, out value))
+                return value;
+            box.Text = held.ToString();
+            return held;
+        }
+
         public static double getDelta(double del, double x)
         {
             // Gives the step for a log scale of del decades at x: del 1, x 2 gives (10 - 1) * 2 =
