@@ -159,9 +159,10 @@ namespace Guider
                 case "boxTr":
                     t.Text = (Tools.GetNext(Double.Parse(t.Text), TrArray, operate)).ToString();
                     // With Tr at 0.5 or 1, I2t is forced OFF and its buttons are disabled. The
-                    // comparison is on text, so it depends on how the double formats.
+                    // comparison is on text, so it depends on how the double formats. With Tsd OFF
+                    // the buttons stay disabled.
                     p.boxI2t.Text = (t.Text == "0.5" || t.Text == "1") ? "OFF" : p.boxI2t.Text;
-                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (t.Text == "0.5" || t.Text == "1") ? false : true;
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (t.Text == "0.5" || t.Text == "1" || p.boxTsd.Text == "OFF") ? false : true;
                     break;
                 case "boxIsd":
                     t.Text = (Tools.GetNext(Double.Parse(t.Text), IsdArray, operate)).ToString();
@@ -172,8 +173,10 @@ namespace Guider
                     string tsdStr = (t.Text == "OFF") ? "-1" : t.Text;
                     string newTsd = Tools.GetNext(Double.Parse(tsdStr), TsdArray, operate).ToString();
                     t.Text = (newTsd == "-1") ? "OFF": newTsd;
-                    // add feature : if Tsd is OFF, set all its following box to disabled
-                    p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = p.boxIsd.IsEnabled = p.boxI2t.IsEnabled = (newTsd == "-1") ? false : true;
+                    // add feature : if Tsd is OFF, set all its following box to disabled; the I2t
+                    // buttons also stay disabled while Tr is 0.5 or 1.
+                    p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.boxIsd.IsEnabled = p.boxI2t.IsEnabled = (newTsd == "-1") ? false : true;
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (newTsd == "-1" || p.boxTr.Text == "0.5" || p.boxTr.Text == "1") ? false : true;
                     break;
                 case "boxI2t":
                     // I2t is stepped as 0/1 through I2tArray and shown as OFF/ON.
@@ -213,6 +216,8 @@ namespace Guider
             }            
             Tr = TrArray[TrArray.Length - 1];
             p.boxTr.Text = Tr.ToString();
+            // Tr 4 or 24 does not lock I2t.
+            p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = p.boxTsd.Text != "OFF";
             initCurve();
         }
         public int IN

@@ -166,9 +166,10 @@ namespace Guider
                     box.Text = Tools.GetNext(double.Parse(box.Text), TrArray, addORreduce).ToString();
 
                     // At Tr of 5 or 10 the I2t setting is forced OFF and its buttons are turned
-                    // off; this text test only fires on those exact strings.
+                    // off; this text test only fires on those exact strings. With Tsd OFF they
+                    // stay off.
                     p.boxI2t.Text = (box.Text == "10" || box.Text == "5") ? "OFF" : p.boxI2t.Text;
-                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (box.Text == "10" || box.Text == "5") ? false : true;
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (box.Text == "10" || box.Text == "5" || p.boxTsd.Text == "OFF") ? false : true;
                     break;
                 case "boxIsd":
                     box.Text = Tools.GetNext(double.Parse(box.Text), IsdArray, addORreduce).ToString();
@@ -182,8 +183,9 @@ namespace Guider
                     box.Text = temp == "-1" ? "OFF" : temp;
 
                     // When Tsd is OFF, the Isd and I2t controls are turned off because they have
-                    // no effect.
-                    p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = p.boxIsd.IsEnabled = p.boxI2t.IsEnabled = (temp == "-1") ? false : true;
+                    // no effect. The I2t buttons also stay off while Tr is 5 or 10.
+                    p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.boxIsd.IsEnabled = p.boxI2t.IsEnabled = (temp == "-1") ? false : true;
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (temp == "-1" || p.boxTr.Text == "10" || p.boxTr.Text == "5") ? false : true;
                     break;
                 case "boxI2t":
                     string i2tText = box.Text == "ON" ? "1" : "0";
@@ -223,9 +225,11 @@ namespace Guider
                     TrArray = newTrs;
                     break;
             }
-            // When the curve changes, Tr is reset to the largest step for that curve.
+            // When the curve changes, Tr is reset to the largest step for that curve, which does
+            // not lock I2t.
             Tr = TrArray[TrArray.Length - 1];
             p.boxTr.Text = Tr.ToString();
+            p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = p.boxTsd.Text != "OFF";
             initCurve();
         }
 

@@ -142,9 +142,9 @@ namespace Guider
                 case "boxTr":
                     box.Text = Tools.GetNext(Double.Parse(box.Text), TrArray, op) + "";
                     // A Tr of 5 or 10 forces I2t OFF and locks its buttons; any other Tr unlocks
-                    // them.
+                    // them, unless Tsd is OFF.
                     p.boxI2t.Text = (box.Text == "10" || box.Text == "5") ? "OFF" : p.boxI2t.Text;
-                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (box.Text == "10" || box.Text == "5") ? false : true;
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (box.Text == "10" || box.Text == "5" || p.boxTsd.Text == "OFF") ? false : true;
                     goto default;
                 case "boxIsd":
                     box.Text = Tools.GetNext(Double.Parse(box.Text), IsdArray,op) +"";
@@ -156,8 +156,9 @@ namespace Guider
                     temp =  Tools.GetNext(Double.Parse(temp), TsdArray, op) + "";
                     box.Text = (temp == "-1") ? "OFF" : temp;
                     // With Tsd OFF there is no short-time band, so the Isd and I2t controls are
-                    // disabled.
-                    p.boxIsd.IsEnabled = p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = p.boxI2t.IsEnabled = (temp== "-1") ? false : true;
+                    // disabled; the I2t buttons also stay locked while Tr is 5 or 10.
+                    p.boxIsd.IsEnabled = p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.boxI2t.IsEnabled = (temp== "-1") ? false : true;
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (temp == "-1" || p.boxTr.Text == "10" || p.boxTr.Text == "5") ? false : true;
                     goto default;
                 case "boxI2t":
                     // I2t is stepped as 0/1 through I2tArray and then shown again as ON/OFF.

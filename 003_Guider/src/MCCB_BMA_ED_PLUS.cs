@@ -221,9 +221,13 @@ namespace Guider
                     break;
                 case "boxTr":
                     result.Text = Tools.GetNext(double.Parse(result.Text), TrArray, flag).ToString();
-                    // When Tr steps to 10 or 5, I2t is forced OFF and its buttons are disabled.
+                    // When Tr steps to 10 or 5, I2t is forced OFF and its buttons are disabled; as
+                    // when I2t is stepped OFF, Tsd 0 comes back. Other Tr values unlock the
+                    // buttons unless Tsd is OFF.
+                    if ((result.Text == "10" || result.Text == "5") && p.boxI2t.Text == "ON")
+                        TsdArray = new double[] { 0, 0.1, 0.2, 0.3, 0.4, -1 };
                     p.boxI2t.Text = (result.Text == "10" || result.Text == "5" ? "OFF" : p.boxI2t.Text);
-                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = !(result.Text == "10" || result.Text == "5");
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = !(result.Text == "10" || result.Text == "5" || p.boxTsd.Text == "OFF");
                     break;
                 case "boxIsd":
                     result.Text = Tools.GetNext(double.Parse(result.Text), IsdArray, flag).ToString();
@@ -234,8 +238,10 @@ namespace Guider
                     string next = Tools.GetNext(double.Parse(result.Text == "OFF" ? "-1" : result.Text), TsdArray, flag).ToString();
                     result.Text = next == "-1" ? "OFF" : next;
                     // With Tsd OFF, the Isd and I2t buttons are disabled along with boxIsd, since
-                    // initCurve draws no short-time part when Tsd is -1.
-                    p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = p.boxIsd.IsEnabled = next != "-1";
+                    // initCurve draws no short-time part when Tsd is -1. The I2t buttons also stay
+                    // locked while Tr is 10 or 5.
+                    p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.boxIsd.IsEnabled = next != "-1";
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = next != "-1" && p.boxTr.Text != "10" && p.boxTr.Text != "5";
                     p.boxI2t.IsEnabled = next == "-1" ? false : true;
                     break;
                 case "boxI2t":                                                                                                                 //无法选为10，5A
