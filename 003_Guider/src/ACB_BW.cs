@@ -219,7 +219,10 @@ namespace Guider
                 case "boxIr":
                     if (box.Text == string.Empty)
                         box.Text = "1";
-                    box.Text = Tools.GetNext(double.Parse(box.Text), IrArray, arrowDirection).ToString();
+                    // A typed Ir in amperes is stepped as its multiple of In, as
+                    // initParasFromControls reads it.
+                    double ir = double.Parse(box.Text);
+                    box.Text = Tools.GetNext(ir > 1 ? ir / In : ir, IrArray, arrowDirection).ToString();
                     break;
                 case "boxTr":
                     box.Text = Tools.GetNext(double.Parse(box.Text), TrArray, arrowDirection).ToString();
@@ -657,8 +660,10 @@ namespace Guider
 
         public FormattedText GetFormattedParas()
         {
-            string text = string.Format("{0,-18}: In={1}A, Ir={2}In, Tr={3}s, Curve={8}, Isd={4}Ir, Tsd={5}s, I2t={6}, Ii={7}In",
-                        this.alias, this.In, this.Ir, this.Tr, this.Isd, this.Tsd, (this.I2t == 1)?"ON":"OFF", this.Ii,p.curveCombox.SelectedValue);
+            // Ii above 15 is in kA, as initCurve reads it; -1 is OFF.
+            string text = string.Format("{0,-18}: In={1}A, Ir={2}In, Tr={3}s, Curve={8}, Isd={4}Ir, Tsd={5}s, I2t={6}, Ii={7}",
+                        this.alias, this.In, this.Ir, this.Tr, this.Isd, this.Tsd, (this.I2t == 1)?"ON":"OFF",
+                        this.Ii == -1 ? "OFF" : this.Ii + (this.Ii > 15 ? "kA" : "In"), p.curveCombox.SelectedValue);
             FormattedText text1 = new FormattedText(text, CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), System.Windows.FlowDirection.LeftToRight,
                                         new Typeface("Arial"), 18,Brushes.Black);
             return text1;

@@ -150,7 +150,10 @@ namespace Guider {
         private double autoDouble(double source) {
             int orger = (int)Math.Floor(Math.Log10(source));
 
-            return (int)(source / Math.Pow(10, orger - 1)) * Math.Pow(10, orger - 1);
+            // Two significant digits are kept. The rounding to 9 places drops the error of the
+            // division before the cut, so 0.29 stays 0.29 and does not become 0.28, and the last
+            // rounding drops the error of the product, so no 0.35000000000000003 is shown.
+            return Math.Round((int)Math.Round(source / Math.Pow(10, orger - 1), 9) * Math.Pow(10, orger - 1), Math.Max(0, 1 - orger));
         }
     }
 }

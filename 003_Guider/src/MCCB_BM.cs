@@ -41,7 +41,7 @@ namespace Guider
             InitParasFromXml();
             panel = initPanel();
             // CurveData gets the four-segment display alias, not the full alias kept in aliasOrg.
-            data = new CurveData(name, alias, this.canvas);
+            data = new CurveData(name, this.alias, this.canvas);
             data.MainCurve.MouseDown += new MouseButtonEventHandler(MainCurve_MouseDown);
             data.DelButton.Click += DelButton_Click;
             initCurve();

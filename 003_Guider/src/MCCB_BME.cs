@@ -485,6 +485,10 @@ namespace Guider
             p.boxTsd.Text = meta1.Tsd;
             p.boxI2t.Text = meta1.I2t;
             p.boxIi.Text = meta1.Ii;
+            // As in initPanel, a restored Tsd of OFF disables the Isd and I2t controls.
+            p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled =
+            p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = p.boxIsd.IsEnabled =
+            p.boxI2t.IsEnabled = meta1.Tsd != "OFF";
 
             data.CurrentStatus = meta1.CurrentStatus;
             initParasFromControls();

@@ -356,8 +356,8 @@ namespace Guider
 
             // The level is the position of the current instantaneous setting in the Ii list, and
             // each table uses it to pick the bottom block. Every position beyond 2 falls into the
-            // default block.
-            int level = IiArray.IndexOf(p.boxIi.Text);
+            // default block, as does a breaker whose box steps Ir and so has no Ii list.
+            int level = IiArray == null ? -1 : IiArray.IndexOf(p.boxIi.Text);
             switch (aimKind)
             {
                 case "800-HS":
