@@ -31,13 +31,6 @@ namespace Guider
             catch
             {
             }
-            for (int i = 0; i < fsr.Length; ++i)
-            {
-                fsr.Seek(i, SeekOrigin.Begin);
-                b = ((Byte)fsr.ReadByte());
-                fsr.Seek(i, SeekOrigin.Begin);
-                fsr.WriteByte(((Byte)(~b)));
-            }
             fsr.Close();
             return source;
         }
