@@ -18,10 +18,10 @@ namespace DataFormat
     public class CurveData
     {
         private string name;
-        //Slate and data
+        //Name and canvas
 
         public string Name { get { return name; } }
-        private Canvas c;
+        private Canvas canvas;
         //Opacity related
         private double lowOpacity = 0.2;
         private double highOpacity = 0.8;
@@ -55,7 +55,7 @@ namespace DataFormat
         public CurveData(string curveName, string alias, Canvas canvas) 
         {
             name = curveName;
-            c = canvas;
+            this.canvas = canvas;
             NameLabel.Content = alias;
             NameLabel.Height = 30;
             NameLabel.FontSize = 16;
@@ -110,17 +110,17 @@ namespace DataFormat
             // Positions must be set before the elements are added so they never show at the canvas
             // origin.
             setPosition();
-            c.Children.Add(MainCurve);
-            c.Children.Add(ConnectionLine);
-            c.Children.Add(NameLabel);
-            c.Children.Add(DelButton);
+            canvas.Children.Add(MainCurve);
+            canvas.Children.Add(ConnectionLine);
+            canvas.Children.Add(NameLabel);
+            canvas.Children.Add(DelButton);
         }
         public void Remove()
         {
-            c.Children.Remove(MainCurve);
-            c.Children.Remove(ConnectionLine);
-            c.Children.Remove(NameLabel);
-            c.Children.Remove(DelButton);
+            canvas.Children.Remove(MainCurve);
+            canvas.Children.Remove(ConnectionLine);
+            canvas.Children.Remove(NameLabel);
+            canvas.Children.Remove(DelButton);
         }
         //For printing
         public void PrePrint()
@@ -200,12 +200,12 @@ namespace DataFormat
         private void NameLabel_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // Starting point for the drag deltas worked out in MouseMove.
-            last = e.GetPosition(c);
+            last = e.GetPosition(canvas);
             NameLabel.Cursor = Cursors.Hand;
         }
         private void NameLabel_MouseMove(object sender, MouseEventArgs e)
         {
-            Point newPoint = e.GetPosition(c);
+            Point newPoint = e.GetPosition(canvas);
             // The end of the connection line moves by the mouse delta and the tag follows it. For
             // example, moving from (50,50) to (53,48) shifts X2 by 3 and Y2 by -2.
             if (e.LeftButton == MouseButtonState.Pressed)
@@ -222,7 +222,7 @@ namespace DataFormat
         private double MeasureTextWidth(string text, double fontSize, string fontFamily)
         {
             FormattedText formattedText = new FormattedText(text,System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight,
-                new Typeface(fontFamily.ToString()),fontSize, Brushes.Black);
+                new Typeface(fontFamily),fontSize, Brushes.Black);
             // Counts trailing spaces so an alias that ends in blanks still fits.
             return formattedText.WidthIncludingTrailingWhitespace;
         }
@@ -238,7 +238,7 @@ namespace DataFormat
             SolidColorBrush sourceBrush = (SolidColorBrush)value;
             string sourceText = sourceBrush.ToString();
             string opacityBrush = sourceText.StartsWith("#FF") ? "#AA" + sourceText.Substring(3) : sourceText;
-            return (SolidColorBrush)(new BrushConverter()).ConvertFrom(opacityBrush);
+            return new BrushConverter().ConvertFrom(opacityBrush);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
