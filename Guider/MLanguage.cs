@@ -31,7 +31,7 @@ namespace MLang
 
         public static string GetString(string key)
         {
-            var table = new ResourceManager("Guider.src.Lang." + CurrentLang, typeof(MLanguage).Assembly);
+            var table = new ResourceManager("Guider.Lang." + CurrentLang, typeof(MLanguage).Assembly);
             return table.GetString(key, CultureInfo.InvariantCulture);
         }
     }
