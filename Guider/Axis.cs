@@ -8,7 +8,7 @@ using System.Windows.Media;
 namespace Guider {
     class Axis {
         //坐标轴的网格点集
-        private PointCollection points1, points2;
+        private PointCollection finePoints, thickPoints;
         //主坐标轴
         private Polyline thickLine = new Polyline();
         //网格细线
@@ -61,24 +61,24 @@ namespace Guider {
             zeroY = height - 20;
             deltaX = (width - 50) / 5;
             deltaY = (height - 20) / 6;
-            points1 = new PointCollection();
-            points2 = new PointCollection();
+            finePoints = new PointCollection();
+            thickPoints = new PointCollection();
 
             Point p = new Point(50, zeroY);
-            points2.Add(p);
+            thickPoints.Add(p);
             for (int j = 0; j < 6; j++) {//竖线
                 //跳跃式画线
                 double fromX = j % 2 == 0 ? width : 50;
                 //主刻度
                 p = new Point(fromX, zeroY - j * deltaY);
-                points2.Add(p);
+                thickPoints.Add(p);
                 p = new Point(fromX, zeroY - (j + 1) * deltaY);
-                points2.Add(p);
+                thickPoints.Add(p);
                 //子刻度
                 for (int i = 1; i < 10; i++) {
                     fromX = i % 2 == 0 ? width : 50;
-                    points1.Add(new Point(fromX, zeroY - j * deltaY - Math.Log10(i) * deltaY));
-                    points1.Add(new Point(fromX, zeroY - j * deltaY - Math.Log10(i + 1) * deltaY));
+                    finePoints.Add(new Point(fromX, zeroY - j * deltaY - Math.Log10(i) * deltaY));
+                    finePoints.Add(new Point(fromX, zeroY - j * deltaY - Math.Log10(i + 1) * deltaY));
                 }
             }
 
@@ -89,21 +89,21 @@ namespace Guider {
                 double fromY = (j % 2 == 0) ? zeroY : 0;
                 //主刻度 
                 p = new Point(50 + j * deltaX, fromY);
-                points2.Add(p);
+                thickPoints.Add(p);
                 p = new Point(50 + (j + 1) * deltaX, fromY);
-                points2.Add(p);
+                thickPoints.Add(p);
                 //子刻度
                 for (int i = 1; i < 10; i++) {
                     fromY = (i % 2 == 0) ? zeroY : 0;
-                    points1.Add(new Point(50 + j * deltaX + Math.Log10(i) * deltaX, fromY));
-                    points1.Add(new Point(50 + j * deltaX + Math.Log10(i + 1) * deltaX, fromY));
+                    finePoints.Add(new Point(50 + j * deltaX + Math.Log10(i) * deltaX, fromY));
+                    finePoints.Add(new Point(50 + j * deltaX + Math.Log10(i + 1) * deltaX, fromY));
                 }
             }
-            points2.Add(new Point(50 + 5 * deltaX, 0));
-            points2.Add(new Point(50, 0));
+            thickPoints.Add(new Point(50 + 5 * deltaX, 0));
+            thickPoints.Add(new Point(50, 0));
          
-            thickLine.Points = points2;
-            fineLine.Points = points1;
+            thickLine.Points = thickPoints;
+            fineLine.Points = finePoints;
         }
 
         public void ReSetLabel(Point point) {
@@ -148,12 +148,12 @@ namespace Guider {
         }
 
         private double autoDouble(double source) {
-            int orger = (int)Math.Floor(Math.Log10(source));
+            int order = (int)Math.Floor(Math.Log10(source));
 
             // Two significant digits are kept. The rounding to 9 places drops the error of the
             // division before the cut, so 0.29 stays 0.29 and does not become 0.28, and the last
             // rounding drops the error of the product, so no 0.35000000000000003 is shown.
-            return Math.Round((int)Math.Round(source / Math.Pow(10, orger - 1), 9) * Math.Pow(10, orger - 1), Math.Max(0, 1 - orger));
+            return Math.Round((int)Math.Round(source / Math.Pow(10, order - 1), 9) * Math.Pow(10, order - 1), Math.Max(0, 1 - order));
         }
     }
 }

@@ -725,10 +725,9 @@ namespace Guider
 
             RenderTargetBitmap rtb = new RenderTargetBitmap((int)this.Width, (int)size.Height + 600, 96, 96, PixelFormats.Pbgra32);
             rtb.Render(dv);
-            BitmapSource bmp = rtb;
 
             PngBitmapEncoder encoder = new PngBitmapEncoder();
-            encoder.Frames.Add(BitmapFrame.Create(bmp));
+            encoder.Frames.Add(BitmapFrame.Create(rtb));
 
             MemoryStream ms = new MemoryStream();
             BitmapImage image = new BitmapImage();

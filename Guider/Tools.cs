@@ -32,7 +32,7 @@ namespace Guider
             }
             return array[index];
         }
-        static Brush[] CurvePallet = new Brush[] { 
+        static Brush[] CurvePalette = new Brush[] { 
             Brushes.LightSeaGreen,
             Brushes.Orange ,
             Brushes.Purple,
@@ -55,7 +55,7 @@ namespace Guider
             {
                 // Colours cycle by position in the dictionary, so a sixth curve reuses the first
                 // brush; i++ % 5 gives 0..4 repeatedly.
-                curve.RemovePanel(CurvePallet[( i ++ )% CurvePallet.Length]);
+                curve.RemovePanel(CurvePalette[( i ++ )% CurvePalette.Length]);
             }
         }
       
@@ -67,9 +67,7 @@ namespace Guider
             xDoc.Load(xmlName);
 
             XmlNode root = xDoc.DocumentElement;
-            XmlNode foldnode = root.SelectSingleNode(pattern);
-
-            return foldnode;
+            return root.SelectSingleNode(pattern);
         }
 
         /// <summary>
