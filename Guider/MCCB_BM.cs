@@ -31,9 +31,7 @@ namespace Guider
             this.canvas = canvas;
             this.name = name;
             this.aliasOrg = alias;
-            var strArray = alias.Split('-');
-            
-            this.alias = string.Join("-", strArray.Take(4).ToArray());
+            this.alias = string.Join("-", alias.Split('-').Take(4).ToArray());
             this.grid = grid;
             // The order matters here. The XML parameters have to be read before initPanel, which
             // displays In and binds the setting lists. CurveData has to exist before initCurve,
@@ -140,22 +138,20 @@ namespace Guider
         private void Ii_Click(object sender, RoutedEventArgs e)
         {
             string btn = (sender as Button).Content.ToString();
-            string Ii = p.boxIi.Text;
-            List<string> ii = (List<string>)p.boxIi.Tag;
+            string setting = p.boxIi.Text;
+            List<string> settings = (List<string>)p.boxIi.Tag;
             // The text in the box has to be an entry of the Tag list. Stepping clamps at both
             // ends, so "-" on the first entry and "+" on the last leave the value unchanged. If
             // the text is missing from the list, IndexOf gives -1: "+" then jumps to the first
             // entry and "-" throws.
-            int index = ii.IndexOf(Ii);
+            int index = settings.IndexOf(setting);
             if (btn == "-")
             {
-                var tmp = index == 0 ? ii.First() : ii[index - 1];
-                p.boxIi.Text = tmp;
+                p.boxIi.Text = index == 0 ? settings.First() : settings[index - 1];
             }
             else
             {
-                var tmp = index == ii.Count - 1 ? ii.Last() : ii[index + 1];
-                p.boxIi.Text = tmp;
+                p.boxIi.Text = index == settings.Count - 1 ? settings.Last() : settings[index + 1];
             }
 
             // The box is read back into In, Ir or Ii before redrawing, because initCurve takes all
@@ -213,8 +209,7 @@ namespace Guider
                 // stays off for that setting.
                 if (IrNode.ChildNodes.Count == 2)
                 {
-                    string Irs = IrNode["array"].InnerText;
-                    IrArray = Irs.Split('*').ToList();
+                    IrArray = IrNode["array"].InnerText.Split('*').ToList();
                 }
             }
             else
@@ -226,8 +221,7 @@ namespace Guider
                 strIi = IiNode["value"].InnerText;
                 if (IiNode.ChildNodes.Count == 2)
                 {
-                    string IrArray = sel["Ii"]["array"].InnerText;
-                    IiArray = IrArray.Split('*').ToList();
+                    IiArray = sel["Ii"]["array"].InnerText.Split('*').ToList();
                 }
             }
         }
@@ -285,14 +279,14 @@ namespace Guider
         public void initCurve()
         {
             Point p1, p2;
-            List<Point> temp = new List<Point>();
+            List<Point> vertices = new List<Point>();
             double arc1 = Math.Log10(2), arc2 = Math.Log10(3);
             // The point list always runs the same way: the upper band edge goes from low to high
             // current, then a fixed block for the instantaneous region, then the lower edge goes
             // from high current back to low. The result is a single closed outline. DivIndex is
             // the position of the first point in that block. An alias that no case matches leaves
-            // the list empty and returns 0, and temp[0] below then throws.
-            int DivIndex = getBMPoints(ref temp, ref arc1, ref arc2);
+            // the list empty and returns 0, and vertices[0] below then throws.
+            int DivIndex = getBMPoints(ref vertices, ref arc1, ref arc2);
 
             double[] reference = new double[]{
                 50,
@@ -300,9 +294,9 @@ namespace Guider
                 (this.canvas.Width - 50) / 5,
                 (this.canvas.Height - 20) / 6
             };
-            for (int i = 0; i < temp.Count; i++)
+            for (int i = 0; i < vertices.Count; i++)
             {
-                Point p = temp[i];
+                Point p = vertices[i];
                 // Current maps to x on a five-decade log axis from 1 A to 100000 A. With a canvas
                 // 550 wide, reference[2] is (550 - 50) / 5 = 100 px per decade, so 100 A lands at
                 // log10(100) * 100 + 50 = 250, and 100000 A lands at 5 * 100 + 50 = 550, the right
@@ -313,40 +307,40 @@ namespace Guider
                 // the top. The +2 moves log10(0.01) = -2 to zero. With a canvas 620 high,
                 // reference[3] is 100 px per decade, so 1 s lands at 600 - (0 + 2) * 100 = 400,
                 // and 0.01 s lands at y = 600.
-                double y = reference[1] - (Math.Log10(temp[i].Y) + 2) * reference[3];
-                temp[i] = new Point(x, y);
+                double y = reference[1] - (Math.Log10(vertices[i].Y) + 2) * reference[3];
+                vertices[i] = new Point(x, y);
             }
             List<Point> points = new List<Point>();
-            for (int i = 0; i < temp.Count; i++)
+            for (int i = 0; i < vertices.Count; i++)
             {
                 Point point1 = new Point(), point2 = new Point();
 
                 // Each vertex gets two handles. These are the midpoints to its neighbours, shifted
-                // together so the chord between them passes through the vertex (line 278), then
+                // together so the chord between them passes through the vertex, then
                 // pulled 60% of the way toward the vertex. The first and last vertices use
                 // themselves in place of the missing neighbour.
-                point1 = (i == 0 ? temp[0] : average(temp[i - 1], temp[i]));
-                point2 = (i == temp.Count - 1 ? temp[temp.Count - 1] : average(temp[i], temp[i + 1]));
+                point1 = (i == 0 ? vertices[0] : average(vertices[i - 1], vertices[i]));
+                point2 = (i == vertices.Count - 1 ? vertices[vertices.Count - 1] : average(vertices[i], vertices[i + 1]));
                 var point0 = average(point1, point2);
-                var direction = sub(temp[i], point0);
+                var direction = sub(vertices[i], point0);
                 // mul(a, b, d) returns b + d * (a - b). With d = 0.6, a handle 10 px from the
                 // vertex ends up 6 px from it.
-                point1 = mul(add(point1, direction), temp[i], 0.6);
-                point2 = mul(add(point2, direction), temp[i], 0.6);
+                point1 = mul(add(point1, direction), vertices[i], 0.6);
+                point2 = mul(add(point2, direction), vertices[i], 0.6);
                 points.Add(point1);
                 points.Add(point2);
             }
             PathFigure pf = new PathFigure();
 
-            pf.StartPoint = temp[0];
-            for (int i = 1; i < temp.Count; i++)
+            pf.StartPoint = vertices[0];
+            for (int i = 1; i < vertices.Count; i++)
             {
                 // Outside the block at DivIndex..DivIndex+6, each point is reached by a cubic
                 // Bezier. Its control points are the outgoing handle of point i-1, at
                 // points[2i-1], and the incoming handle of point i, at points[2i].
                 if (i < DivIndex || i > DivIndex + 6)
                 {
-                    var bezier = new BezierSegment(points[2 * i - 1], points[2 * i], temp[i], true);
+                    var bezier = new BezierSegment(points[2 * i - 1], points[2 * i], vertices[i], true);
                     bezier.IsSmoothJoin = true;
                     pf.Segments.Add(bezier);
                 }
@@ -356,8 +350,7 @@ namespace Guider
                 double[] lineIndex = new double[] { DivIndex, DivIndex + 2, DivIndex + 3, DivIndex + 4, DivIndex + 6 };
                 if (lineIndex.Contains(i))
                 {
-                    var lineTo = new LineSegment(temp[i], true);
-                    pf.Segments.Add(lineTo);
+                    pf.Segments.Add(new LineSegment(vertices[i], true));
                 }
                 // Two points of the block are reached by arcs: the corner at the foot of the upper
                 // edge and the corner back into the lower edge.
@@ -365,7 +358,7 @@ namespace Guider
                 if (arcIndex.Contains(i))
                 {
                     var arc = new ArcSegment();
-                    arc.Point = temp[i];
+                    arc.Point = vertices[i];
                     // The arc radius is a time ratio turned into pixels. log10(2) * 100 px per
                     // decade gives a radius of about 30 px. Cases that set arc1 or arc2 to
                     // log10(1) get a zero size, and WPF then draws that arc as a straight line.
@@ -383,7 +376,7 @@ namespace Guider
             // The label line starts at one of points 1 to 4, the upper upper-edge points, so the
             // curve needs at least five points. Its far end is offset 30 to 99 px left or right
             // and 10 to 79 px down at random. Each recompute therefore moves the label.
-            p1 = temp[rand.Next(1, 5)];
+            p1 = vertices[rand.Next(1, 5)];
             p2 = new Point(p1.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1), p1.Y + rand.Next(10, 80));
             data.MainCurve.Data = pathGeometry;
             data.ConnectionLine.X1 = p1.X;
@@ -397,8 +390,8 @@ namespace Guider
             // This key is built from segments 1 to 3 of the full alias, skipping the first
             // segment. The displayed alias uses segments 0 to 3 instead. An alias with fewer than
             // four segments makes this Join throw.
-            string alias = string.Join("-", aliasOrg.Split('-'), 1, 3);
-            switch (alias)
+            string modelKey = string.Join("-", aliasOrg.Split('-'), 1, 3);
+            switch (modelKey)
             {
                 case "BM-100-STD":
                 case "BM-100-BTD":
@@ -692,7 +685,7 @@ namespace Guider
             // The block, in order: the foot of the upper edge at 0.01 s, a repeat used as the arc
             // end point, a run to 100000 A (the right edge), a step up to 0.02 s, a run back, and
             // a corner at 0.025 s into the lower edge.
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(240,0.01),
                                 new Point(240,0.01),
                                 new Point(100000,0.01),
@@ -719,7 +712,7 @@ namespace Guider
                 // 240 A, index ends up equal to top.Count.
                 index = top.Count;
             }
-            points.AddRange(temp);
+            points.AddRange(block);
 
 
             // The lower edge is walked in reverse so the outline returns from high current to low.
@@ -765,7 +758,7 @@ namespace Guider
                                 new Point(12.42*In,1.6)};
             // The lower edge is reversed so the outline returns toward low current.
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(8*In,0.01),
                                 new Point(8*In,0.01),
                                 new Point(100000,0.01),
@@ -773,7 +766,7 @@ namespace Guider
                                 new Point(16.21*In,0.02),
                                 new Point(12.42*In,0.04)};
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -797,7 +790,7 @@ namespace Guider
                                 new Point(12.42*In,3),
                                 new Point(12.42*In,0.2)};
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(8*In,0.01),
                                 new Point(8*In,0.01),
                                 new Point(100000,0.01),
@@ -805,7 +798,7 @@ namespace Guider
                                 new Point(16.14*In,0.02),
                                 new Point(12.42*In,0.04)};
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -831,7 +824,7 @@ namespace Guider
                                 new Point(480,0.2),
                                 new Point(480,0.1),
                                 new Point(480,0.04)};
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(320,0.01),
                                 new Point(320,0.01),
                                 new Point(100000,0.01),
@@ -853,7 +846,7 @@ namespace Guider
                 }
                 index = top.Count;
             }
-            points.AddRange(temp);
+            points.AddRange(block);
 
 
             for (int i = bottom.Count - 1; i >= 0; i--)
@@ -894,7 +887,7 @@ namespace Guider
                                 new Point(22*In,0.64),
                                 new Point(30*In,0.3),
                                 new Point(600,0.1)};
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(400,0.01),
                                 new Point(400,0.01),
                                 new Point(100000,0.01),
@@ -917,7 +910,7 @@ namespace Guider
                 }
                 index = top.Count;
             }
-            points.AddRange(temp);
+            points.AddRange(block);
 
 
             for (int i = bottom.Count - 1; i >= 0; i--)
@@ -954,7 +947,7 @@ namespace Guider
                                 new Point(12.31*In,5),
                                 new Point(14.18*In,1.7)};
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(8.83*In,0.01),
                                 new Point(8.83*In,0.01),
                                 new Point(100000,0.01),
@@ -962,7 +955,7 @@ namespace Guider
                                 new Point(18.77*In,0.02),
                                 new Point(14.18*In,0.04)};
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -990,7 +983,7 @@ namespace Guider
                                 new Point(10*Ir,3),
                                 new Point(15*Ir,1.4),
                                 new Point(600,0.2*Ir/In)};
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(400,0.01),
                                 new Point(1000,0.01),
                                 new Point(100000,0.01),
@@ -1004,8 +997,8 @@ namespace Guider
                 top[top.Count - 1] = new Point(400, 0.1 * Ir / In);
             else
             {
-                double temp1 = inA < 30 ? 0.3 : 0.4;
-                bottom[bottom.Count - 1] = new Point(600, temp1 * Ir / In);
+                double endTime = inA < 30 ? 0.3 : 0.4;
+                bottom[bottom.Count - 1] = new Point(600, endTime * Ir / In);
             }
             int index = 0;
             for (int i = 0; i < top.Count; i++)
@@ -1022,7 +1015,7 @@ namespace Guider
                 }
                 index = top.Count;
             }
-            points.AddRange(temp);
+            points.AddRange(block);
 
 
             for (int i = bottom.Count - 1; i >= 0; i--)
@@ -1042,8 +1035,8 @@ namespace Guider
         }
         private int getBM125XXAMedium(ref List<Point> points)
         {
-            double nowIr = double.Parse(strIr);
-            double Ir = In * nowIr;
+            double IrMultiplier = double.Parse(strIr);
+            double Ir = In * IrMultiplier;
             points = new List<Point>();
             List<Point> top = new List<Point>() {
                                 new Point(1.05*Ir,7200),
@@ -1053,7 +1046,7 @@ namespace Guider
                                 new Point(3.03*Ir,20),
                                 new Point(4.54*Ir,10),
                                 new Point(6.88*Ir,5),
-                                new Point(11.2*In,1*nowIr)};
+                                new Point(11.2*In,1*IrMultiplier)};
             List<Point> bottom = new List<Point>() {
                                 new Point(1.26*Ir,7200),
                                 new Point(1.43*Ir,1800),
@@ -1061,9 +1054,9 @@ namespace Guider
                                 new Point(2.87*Ir,120),
                                 new Point(9.86*Ir,10),
                                 new Point(14.52*Ir,5),
-                                new Point(16.8*In,1.5*nowIr)};
+                                new Point(16.8*In,1.5*IrMultiplier)};
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(11.2*In,0.01),
                                 new Point(15.61*In,0.01),
                                 new Point(100000,0.01),
@@ -1071,14 +1064,14 @@ namespace Guider
                                 new Point(22.47*In,0.02),
                                 new Point(16.8*In,0.05)};
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
         private int getBM125XXALarge(ref List<Point> points)
         {
-            double nowIr = double.Parse(strIr);
-            double Ir = In * nowIr;
+            double IrMultiplier = double.Parse(strIr);
+            double Ir = In * IrMultiplier;
             points = new List<Point>();
             List<Point> top = new List<Point>() {
                                 new Point(1.05*Ir,7200),
@@ -1088,7 +1081,7 @@ namespace Guider
                                 new Point(3.03*Ir,20),
                                 new Point(4.54*Ir,10),
                                 new Point(6.88*Ir,5),
-                                new Point(9.6*In,1*nowIr)};
+                                new Point(9.6*In,1*IrMultiplier)};
             List<Point> bottom = new List<Point>() {
                                 new Point(1.26*Ir,7200),
                                 new Point(1.43*Ir,1800),
@@ -1097,9 +1090,9 @@ namespace Guider
                                 new Point(6.77*Ir,20),
                                 new Point(9.87*Ir,10),
                                 new Point(13.36*Ir,5),
-                                new Point(14.4*In,2*nowIr)};
+                                new Point(14.4*In,2*IrMultiplier)};
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(9.6*In,0.01),
                                 new Point(12.56*In,0.01),
                                 new Point(100000,0.01),
@@ -1107,7 +1100,7 @@ namespace Guider
                                 new Point(19.28*In,0.02),
                                 new Point(14.4*In,0.04)};
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1132,7 +1125,7 @@ namespace Guider
                                 new Point(10*Ir,3),
                                 new Point(15*Ir,1.4),
                                 new Point(600,0.2*Ir/In)};
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(400,0.01),
                                 new Point(1000,0.01),
                                 new Point(100000,0.01),
@@ -1143,8 +1136,8 @@ namespace Guider
                 top[top.Count - 1] = new Point(400, 0.1 * Ir / In);
             else
             {
-                double temp1 = inA < 30 ? 0.3 : 0.4;
-                bottom[bottom.Count - 1] = new Point(600, temp1 * Ir / In);
+                double endTime = inA < 30 ? 0.3 : 0.4;
+                bottom[bottom.Count - 1] = new Point(600, endTime * Ir / In);
             }
             int index = 0;
             for (int i = 0; i < top.Count; i++)
@@ -1161,7 +1154,7 @@ namespace Guider
                 }
                 index = top.Count;
             }
-            points.AddRange(temp);
+            points.AddRange(block);
 
 
             for (int i = bottom.Count - 1; i >= 0; i--)
@@ -1181,8 +1174,8 @@ namespace Guider
         }
         private int getBM125XXANewLarge(ref List<Point> points)
         {
-            double nowIr = double.Parse(strIr);
-            double Ir = In * nowIr;
+            double IrMultiplier = double.Parse(strIr);
+            double Ir = In * IrMultiplier;
             points = new List<Point>();
             List<Point> top = new List<Point>() {
                                 new Point(1.05*Ir,7200),
@@ -1192,16 +1185,16 @@ namespace Guider
                                 new Point(3.03*Ir,20),
                                 new Point(4.54*Ir,10),
                                 new Point(6.88*Ir,5),
-                                new Point(8*In,2*nowIr)};
+                                new Point(8*In,2*IrMultiplier)};
             List<Point> bottom = new List<Point>() {
                                 new Point(1.26*Ir,7200),
                                 new Point(1.43*Ir,1800),
                                 new Point(2.01*Ir,360),
                                 new Point(2.87*Ir,120),
                                 new Point(9.86*Ir,10),
-                                new Point(12*In,4*nowIr)};
+                                new Point(12*In,4*IrMultiplier)};
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(8*In,0.01),
                                 new Point(15.61*In,0.01),
                                 new Point(100000,0.01),
@@ -1209,7 +1202,7 @@ namespace Guider
                                 new Point(16*In,0.02),
                                 new Point(12*In,0.05)};
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1235,7 +1228,7 @@ namespace Guider
                                 new Point(20*Ir,2.75),
                                 new Point(23.79*Ir,2),      //  2s
                                 new Point(1200,1*Ir/In)};
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                 new Point(800,0.01),
                                 new Point(1000,0.01),
                                 new Point(100000,0.01),
@@ -1258,7 +1251,7 @@ namespace Guider
                 }
                 index = top.Count;
             }
-            points.AddRange(temp);
+            points.AddRange(block);
 
 
             for (int i = bottom.Count - 1; i >= 0; i--)
@@ -1298,7 +1291,7 @@ namespace Guider
                                     new Point(14.52*Ir,5),
                                     new Point(18.54*Ir,1.5)};
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                     new Point(12.13*Ir,0.01),
                                     new Point(15.61*Ir,0.01),
                                     new Point(100000,0.01),
@@ -1306,7 +1299,7 @@ namespace Guider
                                     new Point(22.47*Ir,0.02),
                                     new Point(18.54*Ir,0.05)};
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1332,7 +1325,7 @@ namespace Guider
                                     new Point(13.36*Ir,5),      //  5s
                                     new Point(14.53*Ir,2)};     //  2s
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                     new Point(9.51*Ir,0.01),
                                     new Point(12.56*Ir,0.01),
                                     new Point(100000,0.01),
@@ -1340,7 +1333,7 @@ namespace Guider
                                     new Point(19.28*Ir,0.02),
                                     new Point(14.53*Ir,0.04)};
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1359,8 +1352,8 @@ namespace Guider
                                     new Point(10.67*Ir,2)};
             // Ratings up to 40 A end the upper edge at 0.5 s times Ir/In, and larger ratings end
             // it at 0.7 s.
-            double temp = In <= 40 ? 0.5 : 0.7;
-            top.Add(new Point(800, temp * Ir / In));
+            double endTime = In <= 40 ? 0.5 : 0.7;
+            top.Add(new Point(800, endTime * Ir / In));
             List<Point> bottom = new List<Point>() {
                                     new Point(1.18*Ir,7200),
                                     new Point(1.33*Ir,1800),
@@ -1371,7 +1364,7 @@ namespace Guider
                                     new Point(13.24*Ir,5),
                                     new Point(22.11*Ir,2),
                                     new Point(1200,1*Ir/In)};
-            List<Point> temp1 = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                     new Point(800,0.01),
                                     new Point(1000,0.01),
                                     new Point(100000,0.01),
@@ -1396,7 +1389,7 @@ namespace Guider
             // index is taken from the list after clipping, so it always equals the number of
             // upper-edge points kept.
             index = points.Count;
-            points.AddRange(temp1);
+            points.AddRange(block);
             for (int i = bottom.Count - 1; i >= 0; i--)
             {
                 if (bottom[i].X <= 1200)
@@ -1434,7 +1427,7 @@ namespace Guider
                                         new Point(12 * In, 5 * Ir / In)
             };
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                         new Point(8 * In, 0.01),  
                                         new Point(12.56 * In, 0.01), 
                                         new Point(100000, 0.01),  
@@ -1443,7 +1436,7 @@ namespace Guider
                                         new Point(12 * In, 0.04)  
             };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1470,7 +1463,7 @@ namespace Guider
                                     new Point(12*In,7)
             };
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                     new Point(8 * In, 0.01), 
                                     new Point(12.56 * In, 0.01), 
                                     new Point(100000, 0.01), 
@@ -1479,7 +1472,7 @@ namespace Guider
                                     new Point(12 * In, 0.04)
             };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1505,7 +1498,7 @@ namespace Guider
                                     new Point(9.24*In,10),       //  10s
                                     new Point(12*In,2.5)};
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                     new Point(8*In,0.01),
                                     new Point(12.56*In,0.01),
                                     new Point(100000,0.01),
@@ -1513,7 +1506,7 @@ namespace Guider
                                     new Point(15.5*In,0.02),
                                     new Point(12*In,0.04)};
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1547,7 +1540,7 @@ namespace Guider
                                         new Point(16.74*Ir,1)
             };
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                         new Point(10.96*Ir,0.01),
                                         new Point(10.96*Ir,0.01),
                                         new Point(100000,0.01),
@@ -1556,7 +1549,7 @@ namespace Guider
                                         new Point(16.74*Ir,0.05)
             };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1586,7 +1579,7 @@ namespace Guider
                                         new Point(30 * In, 1.7)
             };
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {
+            List<Point> block = new List<Point>() {
                                         new Point(20*In,0.01),
                                         new Point(20*In,0.01),
                                         new Point(100000,0.01),
@@ -1595,7 +1588,7 @@ namespace Guider
                                         new Point(30*In,0.05)
             };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1628,7 +1621,7 @@ namespace Guider
                                     new Point(30 * In,1.7)
             };
             bottom.Reverse();
-            List<Point> temp = new List<Point>()
+            List<Point> block = new List<Point>()
             {
                                     new Point(20*In,0.01),
                                     new Point(20*In,0.01),
@@ -1638,7 +1631,7 @@ namespace Guider
                                     new Point(30*In,0.05)
             };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1666,7 +1659,7 @@ namespace Guider
                                 new Point(11.73*In,8)
             };
             bottom.Reverse();
-            List<Point> temp = new List<Point>()
+            List<Point> block = new List<Point>()
             {
                                 new Point(7.87*In,0.01),
                                 new Point(7.87*In,0.01),
@@ -1676,7 +1669,7 @@ namespace Guider
                                 new Point(11.73*In,0.05)
             };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1706,7 +1699,7 @@ namespace Guider
                                         new Point(11.82*Ir,1)
             };
             bottom.Reverse();
-            List<Point> temp = new List<Point>()
+            List<Point> block = new List<Point>()
             {
                                         new Point(7.93*Ir,0.034),
                                         new Point(9.42*Ir,0.02),
@@ -1716,7 +1709,7 @@ namespace Guider
                                         new Point(11.82*Ir,0.034)
             };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1745,7 +1738,7 @@ namespace Guider
                                                 new Point(11.82 * In, 1.24)
             };
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {new Point(7.93 * In, 0.034), 
+            List<Point> block = new List<Point>() {new Point(7.93 * In, 0.034), 
                                                   new Point(9.69 * In, 0.02),  
                                                   new Point(100000, 0.02), 
                                                   new Point(100000, 0.02), 
@@ -1753,7 +1746,7 @@ namespace Guider
                                                   new Point(11.82 * In, 0.034)  
             };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1780,7 +1773,7 @@ namespace Guider
                                         new Point(14.31 * In, 2)    
             };
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {new Point(9.3 * In, 0.01),
+            List<Point> block = new List<Point>() {new Point(9.3 * In, 0.01),
                                       new Point(9.3 * In, 0.01),
                                       new Point(100000, 0.01),
                                       new Point(100000, 0.02),
@@ -1788,7 +1781,7 @@ namespace Guider
                                       new Point(14.31 * In, 0.05)    
             };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1814,7 +1807,7 @@ namespace Guider
                                         new Point(11.5 * In, 3)    
             };
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {new Point(8.53 * In, 0.01),
+            List<Point> block = new List<Point>() {new Point(8.53 * In, 0.01),
                                       new Point(8.53 * In, 0.01),
                                       new Point(100000, 0.01),
                                       new Point(100000, 0.02),
@@ -1822,7 +1815,7 @@ namespace Guider
                                       new Point(11.5 * In, 0.05)    
             };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -1851,7 +1844,7 @@ namespace Guider
                                         new Point(12 * In, 5)
             };
             bottom.Reverse();
-            List<Point>[] temp = new List<Point>[]
+            List<Point>[] blocks = new List<Point>[]
             {
                 new List<Point>(){
                                         new Point(3.2 * In, 10),   
@@ -1900,7 +1893,7 @@ namespace Guider
             // The instantaneous block is chosen by the position of the current Ii value in the
             // configured Ii list. Four blocks are defined, for positions 0 to 3. A null list
             // throws here, and a value not in the list gives -1 and throws.
-            List<Point> bottoms = temp[IiArray.IndexOf(strIi)];
+            List<Point> bottoms = blocks[IiArray.IndexOf(strIi)];
             // Upper-edge points at or beyond the block's first current are dropped, and lower-edge
             // points at or beyond its last current are dropped. This keeps both edges from running
             // past the vertical line at the pickup.
@@ -1936,7 +1929,7 @@ namespace Guider
                                                     new Point(10 * In, 5.39)  
             };
             bottom.Reverse();
-            List<Point>[] temp = new List<Point>[]
+            List<Point>[] blocks = new List<Point>[]
             {
                 new List<Point>(){ new Point(3.2 * In, 10),  
                                         new Point(3.2 * In, 0.03),  
@@ -1978,7 +1971,7 @@ namespace Guider
                                         new Point(12 * In, 2.27)    
                 }
             };
-            List<Point> bottoms = temp[IiArray.IndexOf(strIi)];
+            List<Point> bottoms = blocks[IiArray.IndexOf(strIi)];
             top.RemoveAll(b => b.X >= bottoms.First().X);
             bottom.RemoveAll(a => a.X >= bottoms.Last().X);
             points.AddRange(top);
@@ -2007,15 +2000,15 @@ namespace Guider
                                                 new Point(9.24 * Ir, 10), 
                                                 new Point(12 * Ir, 3.5)    };
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {new Point(8 * Ir, 0.01),  new Point(9.42 * Ir, 0.01),  new Point(100000, 0.01),    new Point(100000, 0.02),  new Point(14.12 * Ir, 0.02) ,new Point(12 * Ir, 0.035)    };
+            List<Point> block = new List<Point>() {new Point(8 * Ir, 0.01),  new Point(9.42 * Ir, 0.01),  new Point(100000, 0.01),    new Point(100000, 0.02),  new Point(14.12 * Ir, 0.02) ,new Point(12 * Ir, 0.035)    };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
         private int getBM800XNSmall(ref List<Point> points)
         {
-            int JitIndex = IiArray.IndexOf(strIi);
+            int IiIndex = IiArray.IndexOf(strIi);
             points = new List<Point>();
             List<Point> top = new List<Point>() {
                                                 new Point(1.07 * In, 7200), 
@@ -2040,7 +2033,7 @@ namespace Guider
             bottom.Reverse();
             List<Point> bottoms = new List<Point>();
             // A position outside 0 to 3 leaves bottoms empty, and bottoms[0] below then throws.
-            switch (JitIndex)
+            switch (IiIndex)
             {
                 case 0: bottoms = new List<Point>() {
                                                 new Point(3.2 * In, 7),
@@ -2092,7 +2085,7 @@ namespace Guider
         }
         private int getBM800XNLarge(ref List<Point> points)
         {
-            int JitIndex = IiArray.IndexOf(strIi);
+            int IiIndex = IiArray.IndexOf(strIi);
             points = new List<Point>();
             List<Point> top = new List<Point>() {new Point(1.07 * In, 7200),   
                                             new Point(1.16 * In, 1800),  
@@ -2125,7 +2118,7 @@ namespace Guider
                                                 new Point(10.32 * In, 5)    };
             bottom.Reverse();
             List<Point> bottoms = new List<Point>();
-            switch (JitIndex)
+            switch (IiIndex)
             {
                 // These blocks use absolute currents rather than multiples of In, so they stay put
                 // when In changes within this case.
@@ -2211,14 +2204,14 @@ namespace Guider
                                         new Point(16.74 * Ir, 1)  };
             bottom.Reverse();
 
-            List<Point> temp = new List<Point>() { new Point(10.96 * Ir, 0.01), 
+            List<Point> block = new List<Point>() { new Point(10.96 * Ir, 0.01), 
                                         new Point(10.96 * Ir, 0.01),  
                                         new Point(100000, 0.01),  
                                         new Point(100000, 0.02),  
                                         new Point(22.22 * Ir, 0.02),  
                                         new Point(16.74 * Ir, 0.05) };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -2245,14 +2238,14 @@ namespace Guider
                                         new Point(12.14 * In, 5),  
                                         new Point(14.31 * In, 2) };
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {new Point(9.3 * In, 0.01),
+            List<Point> block = new List<Point>() {new Point(9.3 * In, 0.01),
                                       new Point(9.3 * In, 0.01),
                                       new Point(100000, 0.01),
                                       new Point(100000, 0.02),
                                       new Point(20 * In, 0.02), 
                                       new Point(14.31 * In, 0.05) };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -2268,10 +2261,10 @@ namespace Guider
                                         new Point(4.07 * In, 60), new Point(6.83 * In, 20), new Point(9.24 * In, 10),  
                                         new Point(11.5 * In, 3) };
             bottom.Reverse();
-            List<Point> temp = new List<Point>() {new Point(8.53 * In, 0.01), new Point(8.53 * In, 0.01),new Point(100000, 0.01),
+            List<Point> block = new List<Point>() {new Point(8.53 * In, 0.01), new Point(8.53 * In, 0.01),new Point(100000, 0.01),
                 new Point(100000, 0.02), new Point(15 * In, 0.02),new Point(11.5 * In, 0.05) };
             points.AddRange(top);
-            points.AddRange(temp);
+            points.AddRange(block);
             points.AddRange(bottom);
             return top.Count;
         }
@@ -2280,7 +2273,7 @@ namespace Guider
         {
             // Save stores the full alias and the raw text of the In and setting boxes, so Set can
             // rebuild the curve from those strings.
-            IMeta meta = new BMMeta()
+            return new BMMeta()
             {
                 Type = "MCCB_BM",
                 Name = name,
@@ -2289,7 +2282,6 @@ namespace Guider
                 Ii = p.boxIi.Text,
                 CurrentStatus=data.CurrentStatus,
             };
-            return meta;
         }
         public void Set(IMeta meta)
         {
@@ -2302,7 +2294,7 @@ namespace Guider
             data.CurrentStatus = _meta.CurrentStatus;
             initParasFromControls();
             initCurve();
-            // BeSelected re-adds the panel. It runs only for a saved Clicked state, and it removes
+            // BeSelected re-adds the panel. It runs only for a saved Selected state, and it removes
             // any other curve's panel first.
             if (_meta.CurrentStatus == Status.Selected)
                 BeSelected();
@@ -2323,14 +2315,13 @@ namespace Guider
             // The alias is padded to 18 characters so the In figures line up when several curves
             // are listed.
             string paras = string.Format("{0,-18}: In={1}A", alias, In);
-            FormattedText ft = new FormattedText(
+            return new FormattedText(
                 paras,
                 CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang),
                 FlowDirection.LeftToRight,
                 new Typeface("Arial"),
                 18,
                 Brushes.Black);
-            return ft;
         }
 
         private Point average(Point x, Point y)
