@@ -40,8 +40,7 @@ namespace Guider
             this.canvas = canvas;
             this.name = name;
             aliasOrg = alias;
-            string[] t = alias.Split('-');
-            this.alias = string.Join("-", t.Take(4));
+            this.alias = string.Join("-", alias.Split('-').Take(4));
             this.grid = grid;
             // Must run before initPanel, which copies In and Ii into the text boxes, and before
             // initCurve, which reads p.boxIi.
@@ -102,8 +101,8 @@ namespace Guider
             p.boxId.Text = alias;
             // Part 2 of the alias is the frame rating; only frames above 600 have a steppable Ii,
             // and only for those is IiArray loaded.
-            int val = int.Parse(alias.Split('-')[2]);
-            if (val > 600)
+            int frameRating = int.Parse(alias.Split('-')[2]);
+            if (frameRating > 600)
             {
                 p.Ii_Reduce.IsEnabled = p.Ii_Add.IsEnabled = true;
             }
@@ -119,8 +118,7 @@ namespace Guider
             // the button's Content is passed as the step direction.
             string boxName = "box" + (bu.Name.Split('_')[0]);
             TextBox tb = p.grid.FindName(boxName) as TextBox;
-            string Ii = Tools.GetNext(double.Parse(tb.Text), IiArray, updown).ToString();
-            tb.Text = Ii;
+            tb.Text = Tools.GetNext(double.Parse(tb.Text), IiArray, updown).ToString();
             initParasFromControls();
             initCurve();
         }
@@ -185,14 +183,14 @@ namespace Guider
             string xmlPath = AppDomain.CurrentDomain.BaseDirectory + @"curveName.XML";
             XmlDocument doc = new XmlDocument();
             doc.Load(xmlPath);
-            XmlNode xRootNodes = doc.DocumentElement;
-            XmlNode xNode = xRootNodes.SelectSingleNode("//class5[name='" + name + "']");
+            XmlNode root = doc.DocumentElement;
+            XmlNode xNode = root.SelectSingleNode("//class5[name='" + name + "']");
             In = double.Parse(xNode["In"]["value"].InnerText);
             Ii = double.Parse(xNode["Ii"]["value"].InnerText);
-            string p = string.Empty;
+            string pointSet = string.Empty;
             int rate = (int)In;
-            XmlNode points = xRootNodes.SelectSingleNode("//points");
-            List<int[]> temp = new List<int[]>();
+            XmlNode points = root.SelectSingleNode("//points");
+            List<int[]> keyPointSets = new List<int[]>();
             for (int i = 0; i < 4; ++i)
             {
                 string[] keystr = points["type_" + i].InnerText.Split('/');
@@ -203,29 +201,29 @@ namespace Guider
                     key[count] = int.Parse(x);
                     ++count;
                 }
-                temp.Add(key);
+                keyPointSets.Add(key);
             }
 
             // Joins parts 2 and 3 of the alias, for example "400-SN", to pick the point set, the
             // keypoint indices and the arc radii.
-            string order = string.Join("-", alias.Split('-'), 2, 2);
-            switch (order)
+            string frameSeries = string.Join("-", alias.Split('-'), 2, 2);
+            switch (frameSeries)
             {
                 case "30-SN":
-                    p = "n8";
-                    keypoints = temp[0];
+                    pointSet = "n8";
+                    keypoints = keyPointSets[0];
                     break;
                 case "50-SN":
                 case "50-HN":
                     if (rate <= 50)
                     {
-                        p = "n8";
-                        keypoints = temp[0];
+                        pointSet = "n8";
+                        keypoints = keyPointSets[0];
                     }
                     else
                     {
-                        p = "n6_2";
-                        keypoints = temp[0];
+                        pointSet = "n6_2";
+                        keypoints = keyPointSets[0];
                     }
                     break;
                 case "100-MN":
@@ -236,16 +234,16 @@ namespace Guider
                 case "125-HN":
                     if (rate <= 50)
                     {
-                        p = "n5_1";
-                        keypoints = temp[0];
+                        pointSet = "n5_1";
+                        keypoints = keyPointSets[0];
                         // Radii are in decades because they are later multiplied by the pixels per
                         // decade; Math.Log10(8) is about 0.9 of a decade.
                         radius[1] = Math.Log10(8);
                     }
                     else
                     {
-                        p = "n5_2";
-                        keypoints = temp[0];
+                        pointSet = "n5_2";
+                        keypoints = keyPointSets[0];
                         radius[1] = Math.Log10(8);
                     }
                     break;
@@ -258,39 +256,39 @@ namespace Guider
                 case "250-CN":
                 case "250-SN":
                 case "250-HN":
-                    p = "n4";
-                    keypoints = temp[2];
+                    pointSet = "n4";
+                    keypoints = keyPointSets[2];
                     break;
                 case "400-CN":
                 case "400-SN":
                 case "400-HN":
                 case "400-RN":
                 case "400-UN":
-                    p = "n3";
-                    keypoints = temp[2];
+                    pointSet = "n3";
+                    keypoints = keyPointSets[2];
                     radius[0] = radius[1] = Math.Log10(5);
                     break;
                 case "630-SN":
                 case "630-HN":
                 case "630-RN":
                 case "630-UN":
-                    p = "n2";
-                    keypoints = temp[3];
+                    pointSet = "n2";
+                    keypoints = keyPointSets[3];
                     radius[0] = radius[1] = Math.Log10(1.5);
                     break;
                 case "800-CN":
                 case "800-SN":
                 case "800-HN":
                 case "800-RN":
-                    p = "n1";
-                    keypoints = temp[3];
+                    pointSet = "n1";
+                    keypoints = keyPointSets[3];
                     radius[0] = radius[1] = Math.Log10(1.5);
                     break;
             }
-            // Larger frames add four extra point sets, p_1 to p_4, one for each entry of IiArray,
-            // in the same order.
-            int val = int.Parse(alias.Split('-')[2]);
-            if (val > 600)
+            // Larger frames add four extra point sets, pointSet_1 to pointSet_4, one for each entry
+            // of IiArray, in the same order.
+            int frameRating = int.Parse(alias.Split('-')[2]);
+            if (frameRating > 600)
             {
                 string[] iarray = xNode["Ii"]["array"].InnerText.Split('*');
                 IiArray = new double[iarray.Length];
@@ -300,7 +298,7 @@ namespace Guider
                 }
                 for (int i = 1; i < 5; ++i)
                 {
-                    string[] pic_p = points[p + "_" + i.ToString()].InnerText.Split('/');
+                    string[] pic_p = points[pointSet + "_" + i.ToString()].InnerText.Split('/');
                     for (int j = 0; j < pic_p.Length; ++j)
                     {
                         switch (i)
@@ -324,7 +322,7 @@ namespace Guider
                 }
             }
             // Points are separated by '/', and each one is parsed by Point.Parse as "x,y".
-            string[] piclist = points[p].InnerText.Split('/');
+            string[] piclist = points[pointSet].InnerText.Split('/');
             for (int j = 0; j < piclist.Length; ++j)
             {
                 list.Add(Point.Parse(piclist[j]));
@@ -353,7 +351,7 @@ namespace Guider
         public void initCurve()
         {
             // The list is reloaded first because the insert and the rescaling below rewrite list
-            // in place; clonelist is the same object, not a copy. The reload also resets In and
+            // in place; points is list itself, not a copy. The reload also resets In and
             // Ii to the file values, so the values set in the panel are kept across it.
             double heldIn = In, heldIi = Ii;
             InitParasFromXml();
@@ -366,9 +364,9 @@ namespace Guider
             // Ii is held in amperes only while the curve is built and is divided back at the end,
             // so the field stays a multiple of In between calls.
             Ii *= In;
-            List<Point> clonelist = list;
-            int na = int.Parse(alias.Split('-')[2]);
-            if (na > 600)
+            List<Point> points = list;
+            int frameRating = int.Parse(alias.Split('-')[2]);
+            if (frameRating > 600)
             {
                 int index = 0;
                 // index is the position of the boxed Ii in IiArray; if there is no exact match,
@@ -376,8 +374,7 @@ namespace Guider
                 // nothing is inserted.
                 foreach (var item in IiArray)
                 {
-                    double val = (double)item;
-                    if (val == double.Parse(p.boxIi.Text))
+                    if (item == double.Parse(p.boxIi.Text))
                     {
                         break;
                     }
@@ -401,55 +398,55 @@ namespace Guider
                     default:
                         break;
                 }
-                int gg = 5;
+                int pos = 5;
                 foreach (var point in templist)
                 {
                     // The selected Ii point set goes in at index 5 onward, ahead of the remaining
                     // base points.
-                    clonelist.Insert(gg++, point);
+                    points.Insert(pos++, point);
                 }
             }
-            for (int i = 0; i < clonelist.Count; i++)
+            for (int i = 0; i < points.Count; i++)
             {
                 // An X of exactly 100000 is kept as an absolute value; every other X is a multiple
                 // of In, for example 10 with In = 100 gives 1000 A.
-                double Xv = clonelist[i].X == 100000 ? clonelist[i].X : clonelist[i].X * In;
-                clonelist[i] = new Point(Xv, clonelist[i].Y);
+                double Xv = points[i].X == 100000 ? points[i].X : points[i].X * In;
+                points[i] = new Point(Xv, points[i].Y);
             }
             // Left margin 50 px, baseline at Height - 20, five decades across the remaining width
             // and six decades up the height.
             double[] scales = { 50, canvas.Height - 20, (canvas.Width - 50) / 5, (canvas.Height - 20) / 6 };
 
-            for (int i = 0; i < clonelist.Count; i++)
+            for (int i = 0; i < points.Count; i++)
             {
                 // With Width 550, 1000 A gives 3 * 100 + 50 = 350 px.
-                double Xv = Math.Log10(clonelist[i].X) * scales[2] + scales[0];
+                double Xv = Math.Log10(points[i].X) * scales[2] + scales[0];
                 // The +2 puts Y = 0.01 on the baseline; Y = 1 sits two decades, that is 2 *
                 // (Height - 20) / 6 px, above it.
-                double Yv = scales[1] - (Math.Log10(clonelist[i].Y) + 2) * scales[3];
-                clonelist[i] = new Point(Xv, Yv);
+                double Yv = scales[1] - (Math.Log10(points[i].Y) + 2) * scales[3];
+                points[i] = new Point(Xv, Yv);
             }
             List<Point> b_ps = new List<Point>();
-            for (int i = 0; i < clonelist.Count; i++)
+            for (int i = 0; i < points.Count; i++)
             {
                 Point f1, f2;
                 // Each point gets two control points. They start at the midpoints to its
                 // neighbours, are shifted so that their centre falls on the point, and are then
                 // pulled 60% of the way toward it. End points use themselves in place of a missing
                 // neighbour.
-                f1 = (i == 0 ? clonelist[0] : average(clonelist[i - 1], clonelist[i]));
-                f2 = (i == clonelist.Count - 1 ? clonelist[clonelist.Count - 1] : average(clonelist[i], clonelist[i + 1]));
-                Point star = average(f1, f2);
-                Point direction = sub(clonelist[i], star);
-                f1 = mul(add(f1, direction), clonelist[i], 0.6);
-                f2 = mul(add(f2, direction), clonelist[i], 0.6);
+                f1 = (i == 0 ? points[0] : average(points[i - 1], points[i]));
+                f2 = (i == points.Count - 1 ? points[points.Count - 1] : average(points[i], points[i + 1]));
+                Point mid = average(f1, f2);
+                Point direction = sub(points[i], mid);
+                f1 = mul(add(f1, direction), points[i], 0.6);
+                f2 = mul(add(f2, direction), points[i], 0.6);
                 b_ps.Add(f1);
                 b_ps.Add(f2);
             }
 
             PathFigure pathFigure = new PathFigure();
-            pathFigure.StartPoint = clonelist[0];
-            for (int i = 1; i < clonelist.Count; i++)
+            pathFigure.StartPoint = points[0];
+            for (int i = 1; i < points.Count; i++)
             {
                 // keypoints picks the segment type per point index: Bezier up to keypoints[0] and
                 // from keypoints[7], straight lines at keypoints[1], keypoints[6] and from
@@ -459,19 +456,19 @@ namespace Guider
                 {
                     // Segment i uses the outgoing control point of point i-1 (b_ps[2i-1]) and the
                     // incoming control point of point i (b_ps[2i]).
-                    BezierSegment bz = new BezierSegment(b_ps[i * 2 - 1], b_ps[i * 2], clonelist[i], true);
+                    BezierSegment bz = new BezierSegment(b_ps[i * 2 - 1], b_ps[i * 2], points[i], true);
                     bz.IsSmoothJoin = true;
                     pathFigure.Segments.Add(bz);
                 }
                 if ((i >= keypoints[3] && i <= keypoints[4]) || i == keypoints[1] || i == keypoints[6])
                 {
-                    LineSegment ls = new LineSegment(clonelist[i], true);
+                    LineSegment ls = new LineSegment(points[i], true);
                     pathFigure.Segments.Add(ls);
                 }
                 if (i == keypoints[2] || i == keypoints[5])
                 {
                     ArcSegment As = new ArcSegment();
-                    As.Point = clonelist[i];
+                    As.Point = points[i];
                     double r = i == keypoints[2] ? radius[0] : radius[1];
                     As.Size = new Size(r * scales[3], r * scales[3]);
                     // The first arc bends one way and the second the other, giving the knee before
@@ -486,7 +483,7 @@ namespace Guider
             Ii /= In;
             // The label line starts at point 3 or 4 and ends 30 to 99 px to the left or right and
             // 10 to 79 px lower, so labels of several curves are less likely to overlap.
-            start = clonelist[rand.Next(3, 5)];
+            start = points[rand.Next(3, 5)];
             end = new Point(start.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1), start.Y + rand.Next(10, 80));
             data.MainCurve.Data = pathGeometry;
             data.ConnectionLine.X1 = start.X;
@@ -501,7 +498,7 @@ namespace Guider
         /// </summary>
         public IMeta Save()
         {
-            BLNMeta meta = new BLNMeta()
+            return new BLNMeta()
             {
                 Type = "MCCB_BLN",
                 Name = name,
@@ -510,7 +507,6 @@ namespace Guider
                 Ii = p.boxIi.Text,
                 CurrentStatus = data.CurrentStatus,
             };
-            return meta;
         }
 
         public void Set(IMeta meta)
@@ -533,8 +529,8 @@ namespace Guider
         public FormattedText GetFormattedParas()
         {
             // The Ii chosen in the panel, in the unit its label shows.
-            var p = string.Format("{0,-18}: In={1}A, Ii={2}{3}", alias, In, this.p.boxIi.Text, this.p.labelIis.Content);
-            return new FormattedText(p, System.Globalization.CultureInfo.GetCultureInfo(MLanguage.CurrentLang), FlowDirection.LeftToRight, new Typeface("Arial"), 18, Brushes.Black);
+            var paras = string.Format("{0,-18}: In={1}A, Ii={2}{3}", alias, In, this.p.boxIi.Text, this.p.labelIis.Content);
+            return new FormattedText(paras, System.Globalization.CultureInfo.GetCultureInfo(MLanguage.CurrentLang), FlowDirection.LeftToRight, new Typeface("Arial"), 18, Brushes.Black);
         }
 
         #region point_service

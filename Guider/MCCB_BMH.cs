@@ -39,8 +39,7 @@ namespace Guider
             this.aliasOrg = alias;
             // Only the first four dash-separated parts are kept for display and lookup. The full
             // alias is kept in aliasOrg so that Save writes it back unchanged.
-            string[] array = alias.Split('-');
-            this.alias = string.Join("-", array.Take(4));
+            this.alias = string.Join("-", alias.Split('-').Take(4));
             this.grid = grid;
 
             InitParasFromXml();
@@ -128,19 +127,19 @@ namespace Guider
 
         private void Ii_Click(object sender, RoutedEventArgs e)
         {
-            string tag = (sender as Button).Content.ToString();
+            string direction = (sender as Button).Content.ToString();
             string content = p.boxIi.Text;
-            List<string> ii = (List<string>)p.boxIi.Tag;
+            List<string> settings = (List<string>)p.boxIi.Tag;
             // Stepping is clamped at both ends: "-" at the first entry and "+" at the last entry
             // leave the value unchanged.
-            int index = ii.IndexOf(content);
-            if (tag == "-")
+            int index = settings.IndexOf(content);
+            if (direction == "-")
             {
-                p.boxIi.Text = index == 0 ? ii.First() : ii[index - 1];
+                p.boxIi.Text = index == 0 ? settings.First() : settings[index - 1];
             }
             else
             {
-                p.boxIi.Text = index == ii.Count - 1 ? ii.Last() : ii[index + 1];
+                p.boxIi.Text = index == settings.Count - 1 ? settings.Last() : settings[index + 1];
             }
             // The fields are refreshed from the boxes first, because initCurve reads In and the
             // box text.
@@ -192,16 +191,14 @@ namespace Guider
             // checked first, so Ii is read only when Ir is absent or incomplete.
             if (Ir != null && Ir.ChildNodes.Count == 2)
             {
-                string temp = Ir["array"].InnerText;
                 // The selectable settings are stored as one '*'-separated string, in stepping
                 // order.
-                IrArray = temp.Split('*').ToList();
+                IrArray = Ir["array"].InnerText.Split('*').ToList();
                 strIr = Ir["value"].InnerText;
             }
             else if (Ii != null && Ii.ChildNodes.Count == 2)
             {
-                string temp = node["Ii"]["array"].InnerText;
-                IiArray = temp.Split('*').ToList();
+                IiArray = node["Ii"]["array"].InnerText.Split('*').ToList();
                 strIi = Ii["value"].InnerText;
             }
         }
@@ -258,7 +255,7 @@ namespace Guider
                 myPoints[i] = new Point(x, y);
             }
 
-            List<Point> P = new List<Point>();
+            List<Point> controlPoints = new List<Point>();
             for (int n = 0; n < myPoints.Count; n++)//控制点集合
             {
                 Point _p1 = new Point();
@@ -278,8 +275,8 @@ namespace Guider
                 // overshoot between points.
                 _p1 = mul(add(_p1, _pDiff), myPoints[n], 0.6);
                 _p2 = mul(add(_p2, _pDiff), myPoints[n], 0.6);
-                P.Add(_p1);
-                P.Add(_p2);
+                controlPoints.Add(_p1);
+                controlPoints.Add(_p2);
             }
 
             //points used to draw
@@ -294,10 +291,10 @@ namespace Guider
                 // path is a Bezier again.
                 if (i <= fromWhich || i >= fromWhich + 7)
                 {
-                    // P holds two control points per point, so the segment ending at point i uses
-                    // the outgoing control of point i−1 (P[2i−1]) and the incoming control of
-                    // point i (P[2i]).
-                    BezierSegment bs = new BezierSegment(P[i * 2 - 1], P[i * 2], myPoints[i], true);
+                    // controlPoints holds two control points per point, so the segment ending at
+                    // point i uses the outgoing control of point i−1 (controlPoints[2i−1]) and the
+                    // incoming control of point i (controlPoints[2i]).
+                    BezierSegment bs = new BezierSegment(controlPoints[i * 2 - 1], controlPoints[i * 2], myPoints[i], true);
                     bs.IsSmoothJoin = true;
                     pf.Segments.Add(bs);
                 }
@@ -895,10 +892,9 @@ namespace Guider
         {
             // The alias is left-aligned in an 18-character field so the In values line up across
             // lines.
-            string temp = string.Format("{0,-18}: In={1}A", alias, In);
-            var text = new FormattedText(temp, System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), 
+            string paras = string.Format("{0,-18}: In={1}A", alias, In);
+            return new FormattedText(paras, System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), 
                 FlowDirection.LeftToRight, new Typeface("Arial"), 18, Brushes.Black);
-            return text;
         }
 
         private Point average(Point x, Point y)

@@ -53,8 +53,7 @@ namespace Guider
 
             // The frame level is the first run of digits in the alias. 600 or more switches on the
             // stepped Ii settings and the extra per-setting curve points.
-            String st = Regex.Match(alias, @"\d+").Value;
-            this.frameLevel = int.Parse(st);
+            this.frameLevel = int.Parse(Regex.Match(alias, @"\d+").Value);
 
             InitParasFromXml();
             panel = initPanel();
@@ -133,8 +132,7 @@ namespace Guider
             string boxName = "box" + sendButton.Name.Split('_')[0];
             TextBox box = p.grid.FindName(boxName) as TextBox;
 
-            string newStr = Tools.GetNext(  Double.Parse(box.Text), IiArray, direction).ToString();
-            box.Text = newStr;
+            box.Text = Tools.GetNext(  Double.Parse(box.Text), IiArray, direction).ToString();
             initParasFromControls();
             initCurve();
         }
@@ -198,7 +196,7 @@ namespace Guider
 
             XmlNode pointRoot = root.SelectSingleNode("//points");
 
-            String str = String.Empty;
+            String pointSet = String.Empty;
             int thisIn = (int)In;
             List<int[]> listKeyPoints = new List<int[]>();
             // Exactly four key-point sets, type_0 to type_3, are read. Each is a slash-separated
@@ -219,14 +217,14 @@ namespace Guider
             }
 
             // The first seven characters of the alias are skipped so that only the frame and
-            // series remain for matching. An alias with no matching case leaves str empty, and the
-            // final lookup of pointRoot[str] then fails.
-            String level = alias.Remove(0, 7);
-            switch (level)
+            // series remain for matching. An alias with no matching case leaves pointSet empty, and
+            // the final lookup of pointRoot[pointSet] then fails.
+            String frameSeries = alias.Remove(0, 7);
+            switch (frameSeries)
             {
                 case "30-CN":
                 case "30-SN":
-                    str = "n8";
+                    pointSet = "n8";
                     keypoints = listKeyPoints[0];
                     break;
                 case "50-CN":
@@ -239,11 +237,11 @@ namespace Guider
                 case "125-SN":
                     if (thisIn <= 50)
                     {
-                        str = "n8";
+                        pointSet = "n8";
                     }
                     else
                     {
-                        str = "n6_2";
+                        pointSet = "n6_2";
                     }
                     keypoints = listKeyPoints[0];
                     break;
@@ -253,11 +251,11 @@ namespace Guider
                 case "125-HN":
                     if (thisIn <= 50)
                     {
-                        str = "n5_1";
+                        pointSet = "n5_1";
                     }
                     else
                     {
-                        str = "n5_2";
+                        pointSet = "n5_2";
                     }
                     keypoints = listKeyPoints[0];
                     // These radius edits change the instance field and are never reset, so they
@@ -273,12 +271,12 @@ namespace Guider
                 case "250-CN":
                 case "250-SN":
                 case "250-HN(电动机)":
-                    str = "n4";
+                    pointSet = "n4";
                     keypoints = listKeyPoints[2];
                     break;
                 case "160-HN(配电型)":
                 case "250-HN(配电型)":
-                    str = "n4_1";
+                    pointSet = "n4_1";
                     keypoints = listKeyPoints[2];
                     break;
                 case "400-CN":
@@ -286,7 +284,7 @@ namespace Guider
                 case "400-HN":
                 case "400-RN":
                 case "400-UN":
-                    str = "n3";
+                    pointSet = "n3";
                     keypoints = listKeyPoints[2];
                     radius[0] = radius[1] = Math.Log10(5);
                     break;
@@ -295,15 +293,15 @@ namespace Guider
                 case "100-HS":
                     if (thisIn <= 30)
                     {
-                        str = "h7_2";
+                        pointSet = "h7_2";
                     }
                     else if (thisIn <= 50)
                     {
-                        str = "h7_1a";
+                        pointSet = "h7_1a";
                     }
                     else
                     {
-                        str = "h7_1b";
+                        pointSet = "h7_1b";
                     }
                     keypoints = thisIn <= 30 ? listKeyPoints[1] : listKeyPoints[2];
                     if (thisIn <= 30)
@@ -318,11 +316,11 @@ namespace Guider
                 case "100-HBN":
                     if (thisIn <= 63)
                     {
-                        str = "n9_1";
+                        pointSet = "n9_1";
                     }
                     else
                     {
-                        str = "n9";
+                        pointSet = "n9";
                     }
                     keypoints = listKeyPoints[3];
                     radius[0] = radius[1] = Math.Log10(1.5);
@@ -337,12 +335,12 @@ namespace Guider
                 case "250-HB":
                 case "250-HC":
                 case "250-HS":
-                    str = "h6";
+                    pointSet = "h6";
                     keypoints = listKeyPoints[2];
                     radius[1] = Math.Log10(10);
                     break;
                 case "400-HC":
-                    str = "h5";
+                    pointSet = "h5";
                     keypoints = listKeyPoints[2];
                     radius[1] = Math.Log10(10);
                     break;
@@ -352,7 +350,7 @@ namespace Guider
                 case "630-RN":
                 case "630-UN":
                     p.labelIis.Content = MLanguage.GetString("s0018");
-                    str = "n2";
+                    pointSet = "n2";
                     keypoints = listKeyPoints[3];
                     radius[0] = radius[1] = Math.Log10(1.5);
                     break;
@@ -361,19 +359,19 @@ namespace Guider
                 case "800-HN":
                 case "800-RN":
                     p.labelIis.Content = Ii < 100 ? MLanguage.GetString("s0018") : "A";
-                    str = "d3";
+                    pointSet = "d3";
                     keypoints = listKeyPoints[3];
                     radius[0] = 0;
                     radius[1] = Math.Log10(1.5);
                     break;
                 case "600-HC":
-                    str = "h4";
+                    pointSet = "h4";
                     keypoints = listKeyPoints[3];
                     radius[0] = radius[1] = Math.Log10(3.5);
                     break;
                 case "800-HC":
                 case "800-HS":
-                    str = "h3";
+                    pointSet = "h3";
                     keypoints = listKeyPoints[3];
                     radius[0] = 0;
                     radius[1] = Math.Log10(3.5);
@@ -381,14 +379,14 @@ namespace Guider
                 case "1000-HS":
                 case "1200-HS":
                     p.labelIis.Content = MLanguage.GetString("s0018");
-                    str = "d1";
+                    pointSet = "d1";
                     keypoints = listKeyPoints[3];
                     radius[0] = 0;
                     radius[1] = Math.Log10(2);
                     break;
                 case "1600-HS":
                     p.labelIis.Content = MLanguage.GetString("s0018");
-                    str = "d2";
+                    pointSet = "d2";
                     keypoints = listKeyPoints[3];
                     radius[0] = 0;
                     radius[1] = Math.Log10(2);
@@ -405,7 +403,7 @@ namespace Guider
                     IiArray[s] = double.Parse(IiStrArray[s]);
                 for (int i = 1; i < 5; i++)
                 {
-                    var strArray = pointRoot[str + "_" + i]
+                    var strArray = pointRoot[pointSet + "_" + i]
                                     .InnerText.Split('/');
                     for (int j = 0; j < strArray.Length; j++)
                     {
@@ -428,7 +426,7 @@ namespace Guider
                 }
             }
 
-            var strArrayOrg = pointRoot[str]
+            var strArrayOrg = pointRoot[pointSet]
                             .InnerText.Split('/');
             for (int i = 0; i < strArrayOrg.Length; i++)
             {
@@ -536,11 +534,11 @@ namespace Guider
 
 
 
-            List<Point> p_lines = new List<Point>();
+            List<Point> controlPoints = new List<Point>();
             // Each point gets two Bezier control points. They are the midpoints to its neighbours,
             // shifted so that their centre sits on the point and then pulled 60% of the way toward
-            // it. p_lines therefore holds 2*Count entries, and the segment into point i uses
-            // entries 2i-1 and 2i.
+            // it. controlPoints therefore holds 2*Count entries, and the segment into point i
+            // uses entries 2i-1 and 2i.
             for (int i = 0; i < points.Count; i++)
             {
                 Point p_0 = new Point();
@@ -552,8 +550,8 @@ namespace Guider
                 p_0 = mul(add(p_0, p_s), points[i], 0.6);
                 p_1 = mul(add(p_1, p_s), points[i], 0.6);
 
-                p_lines.Add(p_0);
-                p_lines.Add(p_1);
+                controlPoints.Add(p_0);
+                controlPoints.Add(p_1);
             }
 
             PathFigure pf = new PathFigure();
@@ -567,7 +565,7 @@ namespace Guider
                 // the next point drawn.
                 if (i <= keypoints[0] || i >= keypoints[7])
                 {
-                    BezierSegment bs = new BezierSegment(p_lines[i * 2 - 1], p_lines[i * 2], points[i], true);
+                    BezierSegment bs = new BezierSegment(controlPoints[i * 2 - 1], controlPoints[i * 2], points[i], true);
                     bs.IsSmoothJoin = true;
                     pf.Segments.Add(bs);
                 }
@@ -663,12 +661,10 @@ namespace Guider
             // The Ii chosen in the panel, in the unit its label shows.
             String paras = String.Format("{0,-18}: In={1}A, Ii={2}{3}", alias, In, p.boxIi.Text, p.labelIis.Content);
 
-            FormattedText formattedParas = new FormattedText( paras, 
+            return new FormattedText( paras, 
                System.Globalization.CultureInfo.GetCultureInfo(MLanguage.CurrentLang), 
                FlowDirection.LeftToRight, 
                new Typeface("Arial"), 18, Brushes.Black);
-
-            return formattedParas;
         }
 
     }
