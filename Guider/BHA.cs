@@ -210,8 +210,8 @@ namespace Guider
 
         public void initCurve()
         {
-            Point a = new Point();
-            Point b = new Point();
+            Point start = new Point();
+            Point end = new Point();
             // Ii is turned from a multiple of In into amperes here and restored at the end of the
             // method. An exception in between would leave it scaled.
             Ii *= In;
@@ -397,7 +397,7 @@ namespace Guider
             // the lines to the neighbouring midpoints, shifted so that the vertex is on the
             // tangent, then pulled 60% of the way toward the vertex. The end points use themselves
             // as a neighbour.
-            List<Point> prepoints = new List<Point>();
+            List<Point> ctrlPoints = new List<Point>();
             for (int i = 0; i < points.Count; i++)
             {
                 Point prep = new Point();
@@ -408,8 +408,8 @@ namespace Guider
                 Point ex = sub(points[i], avg);
                 prep = mul(add(prep, ex), points[i], 0.6);
                 nextp = mul(add(nextp, ex), points[i], 0.6);
-                prepoints.Add(prep);
-                prepoints.Add(nextp);
+                ctrlPoints.Add(prep);
+                ctrlPoints.Add(nextp);
             }
 
             PathFigure pl = new PathFigure();
@@ -423,7 +423,7 @@ namespace Guider
                 {//bezier
                     // Segment i uses the "after" control of point i-1 (index 2i-1) and the
                     // "before" control of point i (index 2i).
-                    BezierSegment bs = new BezierSegment(prepoints[i * 2 - 1], prepoints[i * 2], points[i],true);
+                    BezierSegment bs = new BezierSegment(ctrlPoints[i * 2 - 1], ctrlPoints[i * 2], points[i],true);
                     bs.IsSmoothJoin = true;
                     pl.Segments.Add(bs);
 
@@ -463,16 +463,16 @@ namespace Guider
             // The label leader starts at a random point from indexes 4 to 7 on the slow side. It
             // ends 30 to 99 px left or right and 10 to 79 px lower, so labels of overlapping
             // curves spread apart.
-            a = points[rand.Next(4, 8)];
-            b = new Point(a.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1), a.Y + rand.Next(10, 80));
+            start = points[rand.Next(4, 8)];
+            end = new Point(start.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1), start.Y + rand.Next(10, 80));
 
 
             data.MainCurve.Data = pathGeo;
 
-            data.ConnectionLine.X1 = a.X;
-            data.ConnectionLine.Y1 = a.Y;
-            data.ConnectionLine.X2 = b.X;
-            data.ConnectionLine.Y2 = b.Y;
+            data.ConnectionLine.X1 = start.X;
+            data.ConnectionLine.Y1 = start.Y;
+            data.ConnectionLine.X2 = end.X;
+            data.ConnectionLine.Y2 = end.Y;
 
         }
 
@@ -518,16 +518,14 @@ namespace Guider
         {
             // The alias is padded to 18 characters so that the summary lines of several curves
             // line up.
-            string str = string.Format("{0,-18}: In={1}A", alias, In);
-            FormattedText formattedText = new FormattedText(
-            str,
+            return new FormattedText(
+            string.Format("{0,-18}: In={1}A", alias, In),
             System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang),
             FlowDirection.LeftToRight,
             new Typeface("Arial"),
             18,
             Brushes.Black
             );
-            return formattedText;
         }
 
         

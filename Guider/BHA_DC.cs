@@ -142,12 +142,12 @@ namespace Guider
             string xmlPath = AppDomain.CurrentDomain.BaseDirectory + "curveName.XML";
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(xmlPath);
-            XmlNode nodes = xmlDoc.DocumentElement;
-            XmlNodeList childNoList = nodes.ChildNodes;
+            XmlNode root = xmlDoc.DocumentElement;
+            XmlNodeList childNodeList = root.ChildNodes;
             // Looks up the class5 node whose name child equals this curve's name; no match leaves
             // child null and the next line throws. A name containing an apostrophe breaks the
             // XPath.
-            XmlNode child = nodes.SelectSingleNode("//class5[name='" + name + "']");
+            XmlNode child = root.SelectSingleNode("//class5[name='" + name + "']");
             this.In = Double.Parse(child["In"]["value"].InnerText);
             this.Ii = Double.Parse(child["Ii"]["value"].InnerText);
         }
@@ -208,12 +208,12 @@ namespace Guider
             // Maps log10 onto the canvas: five decades of current across the width after a 50 px
             // margin, six decades of time from 0.01 s at the bottom. For example with Width 550,
             // 1000 A sits at x = 3*100+50 = 350.
-            double[] tmp = { 50,canvas.Height - unit ,(canvas.Width - 50) / 5,(canvas.Height - unit) / 6};//[datum_x,datum_y,xunit,yunit]              
+            double[] coordinate = { 50,canvas.Height - unit ,(canvas.Width - 50) / 5,(canvas.Height - unit) / 6};//[datum_x,datum_y,xunit,yunit]              
             for (int i = 0; i < points.Count; i++)//normalization
             {
-                double x = Math.Log10(points[i].X) * tmp[2] + tmp[0] ;
+                double x = Math.Log10(points[i].X) * coordinate[2] + coordinate[0] ;
                 // Adding 2 puts 0.01 s (log -2) on the baseline and 10000 s at the top.
-                double y = tmp[1] - (Math.Log10(points[i].Y) + 2) * tmp[3];
+                double y = coordinate[1] - (Math.Log10(points[i].Y) + 2) * coordinate[3];
                 points[i] = new Point(x, y);
             }
 
@@ -266,8 +266,8 @@ namespace Guider
                     arcs.Point = points[i];
                     // Arc radius is the log of a current ratio in time-decade pixels; yunit is
                     // used for both axes.
-                    double sign = (i == 11 ? Math.Log10(2) : Math.Log10(1.6));
-                    arcs.Size = new Size(sign*tmp[3], sign*tmp[3]);
+                    double r = (i == 11 ? Math.Log10(2) : Math.Log10(1.6));
+                    arcs.Size = new Size(r*coordinate[3], r*coordinate[3]);
                     // The lower corner bends one way and the upper corner the other.
                     arcs.SweepDirection = (i == 11 ? SweepDirection.Counterclockwise : SweepDirection.Clockwise);
                     arcs.IsLargeArc = false;
@@ -286,9 +286,9 @@ namespace Guider
             p1 = points[rand.Next(4, 8)];
             #region the line
             int lineSign1 = rand.Next() % 2;
-            int legnth = rand.Next(30, 100);
+            int length1 = rand.Next(30, 100);
             int length2 = rand.Next(10, 80);
-            p2 = new Point(p1.X + legnth * (lineSign1 == 0 ? 1 : -1), p1.Y + length2);
+            p2 = new Point(p1.X + length1 * (lineSign1 == 0 ? 1 : -1), p1.Y + length2);
             #endregion
             data.MainCurve.Data = pg;
             data.ConnectionLine.X1 = p1.X;
@@ -338,9 +338,7 @@ namespace Guider
         public FormattedText GetFormattedParas()
         {
             // Ii is printed as a multiple of In, matching how it is held outside initCurve.
-            string text = string.Format("{0,-18}: In={1}A, Ii={2}In", this.alias, this.In, this.Ii);
-            FormattedText paras = new FormattedText(text, System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), FlowDirection.LeftToRight, new Typeface("Arial"), 18, Brushes.Black);
-            return paras;
+            return new FormattedText(string.Format("{0,-18}: In={1}A, Ii={2}In", this.alias, this.In, this.Ii), System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), FlowDirection.LeftToRight, new Typeface("Arial"), 18, Brushes.Black);
         }
 
 

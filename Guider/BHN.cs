@@ -128,11 +128,11 @@ namespace Guider
             string xmlPath = AppDomain.CurrentDomain.BaseDirectory + "curveName.XML";
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(xmlPath);
-            XmlNode nodes = xmlDoc.DocumentElement;
-            XmlNodeList childNoList = nodes.ChildNodes;
+            XmlNode root = xmlDoc.DocumentElement;
+            XmlNodeList childNodeList = root.ChildNodes;
             // Reads the same class5 node shape as BHA_DC; no matching name leaves child null and
             // the next line throws.
-            XmlNode child = nodes.SelectSingleNode("//class5[name='" + name + "']");
+            XmlNode child = root.SelectSingleNode("//class5[name='" + name + "']");
             this.In = Double.Parse(child["In"]["value"].InnerText);
             this.Ii = Double.Parse(child["Ii"]["value"].InnerText);
         }
@@ -187,11 +187,11 @@ namespace Guider
                 , new Point(1.45*In,7200)//point26
             };
             double unit = 20;//the mininal length
-            double[] tmp = { 50,canvas.Height - unit ,(canvas.Width - 50) / 5,(canvas.Height - unit) / 6};//[datum_x,datum_y,xunit,yunit]              
+            double[] coordinate = { 50,canvas.Height - unit ,(canvas.Width - 50) / 5,(canvas.Height - unit) / 6};//[datum_x,datum_y,xunit,yunit]              
             for (int i = 0; i < points.Count; i++)//normalization
             {
-                double x = Math.Log10(points[i].X) * tmp[2] + tmp[0] ;
-                double y = tmp[1] - (Math.Log10(points[i].Y) + 2) * tmp[3];
+                double x = Math.Log10(points[i].X) * coordinate[2] + coordinate[0] ;
+                double y = coordinate[1] - (Math.Log10(points[i].Y) + 2) * coordinate[3];
                 points[i] = new Point(x, y);
             }
 
@@ -239,8 +239,8 @@ namespace Guider
                     arcs.Point = points[i];
                     // The upper corner uses ratio 2.5 here where BHA_DC uses 1.6, matching this
                     // curve's tighter step from 10 In.
-                    double sign = (i == 11 ? Math.Log10(2) : Math.Log10(2.5));
-                    arcs.Size = new Size(sign*tmp[3], sign*tmp[3]);
+                    double r = (i == 11 ? Math.Log10(2) : Math.Log10(2.5));
+                    arcs.Size = new Size(r*coordinate[3], r*coordinate[3]);
                     arcs.SweepDirection = (i == 11 ? SweepDirection.Counterclockwise : SweepDirection.Clockwise);
                     arcs.IsLargeArc = false;
                     pathf.Segments.Add(arcs);
@@ -255,9 +255,9 @@ namespace Guider
             p1 = points[rand.Next(4, 8)];
             #region the line
             int lineSign1 = rand.Next() % 2;
-            int legnth = rand.Next(30, 100);
+            int length1 = rand.Next(30, 100);
             int length2 = rand.Next(10, 80);
-            p2 = new Point(p1.X + legnth * (lineSign1 == 0 ? 1 : -1), p1.Y + length2);
+            p2 = new Point(p1.X + length1 * (lineSign1 == 0 ? 1 : -1), p1.Y + length2);
             #endregion
             data.MainCurve.Data = pg;
             data.ConnectionLine.X1 = p1.X;
@@ -302,9 +302,7 @@ namespace Guider
         public FormattedText GetFormattedParas()
         {
             // Only In is listed because this breaker type shows no Ii.
-            string text = string.Format("{0,-18}: In={1}A", this.alias, this.In);
-            FormattedText paras = new FormattedText(text, System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), FlowDirection.LeftToRight, new Typeface("Arial"), 18, Brushes.Black);
-            return paras;
+            return new FormattedText(string.Format("{0,-18}: In={1}A", this.alias, this.In), System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), FlowDirection.LeftToRight, new Typeface("Arial"), 18, Brushes.Black);
         }
 
 

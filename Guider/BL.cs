@@ -207,18 +207,18 @@ namespace Guider
             // = 1 to 100000 A. It maps log10 of time plus 2 to 6 decades up the height above a 20
             // px margin, so Y = 0.01 to 10000 s. For example, 0.01 s lands on Height-20, and
             // 100000 A lands on the right edge.
-            double[] para = { 50, canvas.Height - 20, (canvas.Width - 50) / 5, (canvas.Height - 20) / 6 };
+            double[] coordinate = { 50, canvas.Height - 20, (canvas.Width - 50) / 5, (canvas.Height - 20) / 6 };
             for (int i = 0; i < pts.Count; i++)
             {
-                double x = Math.Log10(pts[i].X) * para[2] + para[0];
-                double y = para[1] - (Math.Log10(pts[i].Y) + 2) * para[3];
+                double x = Math.Log10(pts[i].X) * coordinate[2] + coordinate[0];
+                double y = coordinate[1] - (Math.Log10(pts[i].Y) + 2) * coordinate[3];
                 pts[i] = new Point(x, y);
             }
             // Each point gets two Bezier control points. They are the midpoints toward its
             // neighbours, shifted so the point sits midway between them, then pulled 60% of the
             // way back toward the point. The end points use themselves as the outer midpoint.
-            // overlap[2i-1] and overlap[2i] are the controls leading into point i.
-            List<Point> overlap = new List<Point>();
+            // ctrlPoints[2i-1] and ctrlPoints[2i] are the controls leading into point i.
+            List<Point> ctrlPoints = new List<Point>();
             for (int i = 0; i < pts.Count; i++)
             {
                 Point p, pp;
@@ -231,8 +231,8 @@ namespace Guider
                 Point x = average(p, pp), y = sub(pts[i], x);
                 p = mul(add(p, y), pts[i], 0.6);
                 pp = mul(add(pp, y), pts[i], 0.6);
-                overlap.Add(p);
-                overlap.Add(pp);
+                ctrlPoints.Add(p);
+                ctrlPoints.Add(pp);
             }
             PathFigure fig = new PathFigure();
             fig.StartPoint = pts[0];
@@ -241,28 +241,28 @@ namespace Guider
             // 11 and 15 get arcs. For pts30, points 1–9 and 14 onward get Beziers, 10–12 get lines
             // and 13 gets an arc. The -1 entries match no index. Adding or removing a point means
             // updating this table.
-            int[] temp = IN < 60 ? new int[] { 9, 15, 10, 10, 12, 14, 11, 15 } : new int[] { 9, 13, -1, -1, 10, 12, 13, -1 };
+            int[] segmentIndex = IN < 60 ? new int[] { 9, 15, 10, 10, 12, 14, 11, 15 } : new int[] { 9, 13, -1, -1, 10, 12, 13, -1 };
             for (int i = 1; i < pts.Count; i++)
             {
-                if ((i <= temp[0]) || (i > temp[1]))
+                if ((i <= segmentIndex[0]) || (i > segmentIndex[1]))
                 {
-                    BezierSegment bez = new BezierSegment(overlap[i * 2 - 1], overlap[i * 2], pts[i], true);
+                    BezierSegment bez = new BezierSegment(ctrlPoints[i * 2 - 1], ctrlPoints[i * 2], pts[i], true);
                     bez.IsSmoothJoin = true;
                     fig.Segments.Add(bez);
                 }
-                if (i >= temp[2] && i <= temp[3] || i >= temp[4] && i <= temp[5])
+                if (i >= segmentIndex[2] && i <= segmentIndex[3] || i >= segmentIndex[4] && i <= segmentIndex[5])
                 {
                     LineSegment l = new LineSegment(pts[i], true);
                     fig.Segments.Add(l);
                 }
-                if (i == temp[6] || i == temp[7])
+                if (i == segmentIndex[6] || i == segmentIndex[7])
                 {
                     ArcSegment arc = new ArcSegment();
                     arc.Point = pts[i];
                     // The radius is log10(5) decades of the time axis in pixels for pts15 and
                     // log10(100) for pts30, and it is used for both axes.
                     double r = IN < 60 ? Math.Log10(5) : Math.Log10(100);
-                    arc.Size = new Size(r * para[3], r * para[3]);
+                    arc.Size = new Size(r * coordinate[3], r * coordinate[3]);
                     // Point 11 is where the upper curve steps down from 0.2 s to 0.03 s at 10·In.
                     // That step is swept the opposite way from any other arc.
                     arc.SweepDirection = (i == 11 ? SweepDirection.Counterclockwise : SweepDirection.Clockwise);
@@ -297,7 +297,7 @@ namespace Guider
         /// </summary>
         public IMeta Save()
         {
-            BLMeta t = new BLMeta
+            return new BLMeta
             {
                 Type = "BL",
                 Name = name,
@@ -306,21 +306,20 @@ namespace Guider
                 Ii = p.boxIi.Text,
                 CurrentStatus = data.CurrentStatus,
             };
-            return t;
         }
 
         public void Set(IMeta meta)
         {
-            var t = (BLMeta)meta;
-            p.boxIn.Text = t.In;
-            p.boxIi.Text = t.Ii;
-            data.CurrentStatus = t.CurrentStatus;
+            var saved = (BLMeta)meta;
+            p.boxIn.Text = saved.In;
+            p.boxIi.Text = saved.Ii;
+            data.CurrentStatus = saved.CurrentStatus;
             // In and Ii are read back from the restored boxes.
             initParasFromControls();
             initCurve();
             // The curve was redrawn unselected above. BeSelected reapplies the selected stroke and
             // adds the panel back to the grid.
-            if (t.CurrentStatus == Status.Selected)
+            if (saved.CurrentStatus == Status.Selected)
             {
                 this.BeSelected();
             }
@@ -335,17 +334,14 @@ namespace Guider
         public System.Windows.Media.FormattedText GetFormattedParas()
         {
             // Ii is shown as a multiple of In, matching the ratio restored above.
-            string paras = string.Format("{0,-18}: In={1}A, Ii={2}In", alias, In, Ii);
-            FormattedText paraText = new FormattedText(
-                paras,
+            return new FormattedText(
+                string.Format("{0,-18}: In={1}A, Ii={2}In", alias, In, Ii),
                 System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang),
                 FlowDirection.LeftToRight,
                 new Typeface("Arial"),
                 18,
                 Brushes.Black
                 );
-
-            return paraText;
         }
 
         Point average(Point x, Point y) { return new Point((x.X + y.X) / 2, (x.Y + y.Y) / 2); }

@@ -185,8 +185,8 @@ namespace Guider
 
         public void initCurve()
         {
-            Point a = new Point();
-            Point b = new Point();
+            Point start = new Point();
+            Point end = new Point();
             
             // This converts Ii to amperes, and it is restored below. The point table does not read
             // Ii, so only the restore matters.
@@ -233,7 +233,7 @@ namespace Guider
                 double y = coordinate[1] - ((Math.Log10(points1[i].Y) + 2) * coordinate[3]);
                 points1[i] = new Point(x, y);
             }
-            List<Point> prepoints = new List<Point>();
+            List<Point> ctrlPoints = new List<Point>();
             for (int i = 0; i < points1.Count; i++)
             {
                 Point prep = new Point();
@@ -244,8 +244,8 @@ namespace Guider
                 Point ex = sub(points1[i], avg);
                 prep = mul(add(prep, ex), points1[i], 0.6);
                 nextp = mul(add(nextp, ex), points1[i], 0.6);
-                prepoints.Add(prep);
-                prepoints.Add(nextp);
+                ctrlPoints.Add(prep);
+                ctrlPoints.Add(nextp);
             }
 
             PathFigure pl = new PathFigure();
@@ -256,7 +256,7 @@ namespace Guider
                 // 8*In and 12*In stay straight.
                 if (i < 9 || i > 17)
                 {
-                    BezierSegment bs = new BezierSegment(prepoints[i * 2 - 1], prepoints[i * 2], points1[i],true);
+                    BezierSegment bs = new BezierSegment(ctrlPoints[i * 2 - 1], ctrlPoints[i * 2], points1[i],true);
                     bs.IsSmoothJoin = true;
                     pl.Segments.Add(bs);
                 }
@@ -290,16 +290,16 @@ namespace Guider
 
             // The leader start is random among indexes 4 to 7, with a random offset, so that
             // overlapping labels separate.
-            a = points1[rand.Next(4, 8)];
-            b = new Point(a.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1), a.Y + rand.Next(10, 80));
+            start = points1[rand.Next(4, 8)];
+            end = new Point(start.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1), start.Y + rand.Next(10, 80));
 
 
             data.MainCurve.Data = pathGeo;
 
-            data.ConnectionLine.X1 = a.X;
-            data.ConnectionLine.Y1 = a.Y;
-            data.ConnectionLine.X2 = b.X;
-            data.ConnectionLine.Y2 = b.Y;
+            data.ConnectionLine.X1 = start.X;
+            data.ConnectionLine.Y1 = start.Y;
+            data.ConnectionLine.X2 = end.X;
+            data.ConnectionLine.Y2 = end.Y;
 
         }
 
@@ -341,16 +341,14 @@ namespace Guider
         {
             // Ii is shown as a multiple of In, which is valid because initCurve restores it after
             // its temporary scaling.
-            string str = string.Format("{0,-18}: In={1}A, Ii={2}In", alias, In,Ii);
-            FormattedText formattedText = new FormattedText(
-            str,
+            return new FormattedText(
+            string.Format("{0,-18}: In={1}A, Ii={2}In", alias, In,Ii),
             System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang),
             FlowDirection.LeftToRight,
             new Typeface("Arial"),
             18,
             Brushes.Black
             );
-            return formattedText;
         }
 
 

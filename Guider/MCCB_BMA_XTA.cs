@@ -172,7 +172,7 @@ namespace Guider
             Ii *= In;
             // Interpolates between In 15 and 32: In=15 gives 0.25 s, In=32 gives 0.15 s. Used only
             // by lowFix.
-            double xMax = 0.25 - 0.1 * (In - 15) / (32 - 15);
+            double tMax = 0.25 - 0.1 * (In - 15) / (32 - 15);
             // Each table runs down the lower band (minimum trip) from 7200 s to the instantaneous
             // step, across the bottom at 0.01-0.02 s out to 100000 A, then back up the upper band.
             // X is current in A, Y is time in s. Index positions matter: the segment choice
@@ -180,7 +180,7 @@ namespace Guider
             List<Point> lowFix = new List<Point>() {
                 new Point(1.08 * In, 7200),new Point(1.08 * In, 3600),new Point(1.09 * In, 600),new Point(1.13 * In, 360),new Point(1.3 * In, 128),new Point(2 * In, 28),new Point(3 * In, 10),new Point(4 * In, 5),new Point(6.02 * In, 2),
                 new Point(400,0.2), new Point(400,0.01), new Point(100000,0.01), new Point(100000,0.02),
-                new Point(800, 0.02), new Point(600, 0.05), new Point(600,xMax), new Point(18.24 * In, 1), new Point(12.36 * In, 2), new Point(7.82 * In, 5), new Point(5.57 * In, 10), new Point(4 * In, 20), new Point(2.64 * In, 60), new Point(2.14*In, 120),
+                new Point(800, 0.02), new Point(600, 0.05), new Point(600,tMax), new Point(18.24 * In, 1), new Point(12.36 * In, 2), new Point(7.82 * In, 5), new Point(5.57 * In, 10), new Point(4 * In, 20), new Point(2.64 * In, 60), new Point(2.14*In, 120),
                 new Point(1.65 * In, 360),new Point(1.52*In, 600),new Point(1.3*In, 2909),new Point(1.27*In, 7200)
             };
             List<Point> mediumFix1 = new List<Point>() {
@@ -196,10 +196,10 @@ namespace Guider
                 new Point(1.3*In,3324),new Point(1.27*In,7200)
             };
             // In=15 gives 0.2 s, In=32 gives 0.34 s; used only by lowFormer.
-            double xMin = 0.2 + 0.14 * (In - 15) / (32 - 15);
+            double tMin = 0.2 + 0.14 * (In - 15) / (32 - 15);
             List<Point> lowFormer = new List<Point>() {
                 new Point(1.07 * In, 7200),new Point(1.08 * In, 1200),new Point(1.09 * In, 600),new Point(1.14 * In, 360),new Point(1.3 * In, 128),new Point(1.95 * In, 30),new Point(3 * In, 10),new Point(5 * In, 3),new Point(8.95 * In, 1),
-                new Point(400,xMin), new Point(400,0.01), new Point(100000,0.01), new Point(100000,0.02),
+                new Point(400,tMin), new Point(400,0.01), new Point(100000,0.01), new Point(100000,0.02),
                 new Point(800, 0.02), new Point(600, 0.05), new Point(600, 0.36), new Point(15 * In, 3.4), new Point(8.27 * In, 10), new Point(4.81 * In, 30), new Point(2.72 * In, 120), new Point(1.89 * In, 360),new Point(1.52*In,840),new Point(1.28*In,3238),
                 new Point(1.28*In,7200)
             };
@@ -252,18 +252,18 @@ namespace Guider
             // Log-log mapping: 5 decades of current over the width after a 50 px left margin, 6
             // decades of time over the height above a 20 px bottom margin. Time 0.01 s (log -2)
             // lands on the bottom line; e.g. 10 A maps to x = 50 + (width-50)/5.
-            double[] tmp = { 50, canvas.Height - 20, (canvas.Width - 50) / 5, (canvas.Height - 20) / 6 };
+            double[] coordinate = { 50, canvas.Height - 20, (canvas.Width - 50) / 5, (canvas.Height - 20) / 6 };
             for (int i = 0; i < points_.Count; i++)
             {
-                double X = Math.Log10(points_[i].X) * tmp[2] + tmp[0];
-                double Y = tmp[1] - (Math.Log10(points_[i].Y) + 2) * tmp[3];
+                double X = Math.Log10(points_[i].X) * coordinate[2] + coordinate[0];
+                double Y = coordinate[1] - (Math.Log10(points_[i].Y) + 2) * coordinate[3];
                 points_[i] = new Point(X, Y);
             }
 
-            List<Point> averPoints = new List<Point>();
+            List<Point> ctrlPoints = new List<Point>();
             // For each point, two Bezier control points are built from the midpoints to its
             // neighbours, shifted so their mean sits on the point and pulled 60% of the way
-            // towards it; this keeps the curve smooth through every table point. averPoints holds
+            // towards it; this keeps the curve smooth through every table point. ctrlPoints holds
             // two entries per point, at 2i and 2i+1.
             for (int i = 0; i < points_.Count; i++)
             {
@@ -274,8 +274,8 @@ namespace Guider
                 Point del = sub(points_[i], mid);
                 p1 = mul(add(p1, del), points_[i], 0.6);
                 p2 = mul(add(p2, del), points_[i], 0.6);
-                averPoints.Add(p1);
-                averPoints.Add(p2);
+                ctrlPoints.Add(p1);
+                ctrlPoints.Add(p2);
             }
             PathFigure pathFigure = new PathFigure();
             pathFigure.StartPoint = points_[0];
@@ -287,7 +287,7 @@ namespace Guider
                 {
                     // Control points are the outgoing one of point i-1 and the incoming one of
                     // point i.
-                    BezierSegment bs = new BezierSegment(averPoints[i * 2 - 1], averPoints[i * 2], points_[i], true);
+                    BezierSegment bs = new BezierSegment(ctrlPoints[i * 2 - 1], ctrlPoints[i * 2], points_[i], true);
                     bs.IsSmoothJoin = true;
                     pathFigure.Segments.Add(bs);
                 }
@@ -300,16 +300,16 @@ namespace Guider
                 special = new double[] { 14 };
                 if (special.Contains(i))
                 {
-                    ArcSegment to = new ArcSegment();
-                    to.Point = points_[i];
+                    ArcSegment arc = new ArcSegment();
+                    arc.Point = points_[i];
                     // Arc radius is log10(3) time decades in pixels, which rounds the corner into
                     // index 14.
-                    double t = Math.Log10(3);
-                    to.Size = new Size(t * tmp[3], t * tmp[3]);
+                    double r = Math.Log10(3);
+                    arc.Size = new Size(r * coordinate[3], r * coordinate[3]);
                     // i is always 14 here, so the sweep is always clockwise.
-                    to.SweepDirection = (i == 11) ? SweepDirection.Counterclockwise : SweepDirection.Clockwise;
-                    to.IsLargeArc = false;
-                    pathFigure.Segments.Add(to);
+                    arc.SweepDirection = (i == 11) ? SweepDirection.Counterclockwise : SweepDirection.Clockwise;
+                    arc.IsLargeArc = false;
+                    pathFigure.Segments.Add(arc);
                 }
             }
             PathGeometry pathGeo = new PathGeometry();
@@ -364,16 +364,14 @@ namespace Guider
         }
         public System.Windows.Media.FormattedText GetFormattedParas()
         {
-            string str = String.Format("{0,-18}: In={1}A", alias, In);
-            System.Windows.Media.FormattedText f = new System.Windows.Media.FormattedText(
-                str,
+            return new System.Windows.Media.FormattedText(
+                String.Format("{0,-18}: In={1}A", alias, In),
                 System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang),
                 System.Windows.FlowDirection.LeftToRight,
                 new System.Windows.Media.Typeface("Arial"),
                 18.0,
                 System.Windows.Media.Brushes.Black
                 );
-            return f;
         }
 
         Point average(Point x, Point y)

@@ -154,14 +154,14 @@ namespace Guider
         public void initCurve()
         {
             PointCollection pc = new PointCollection();
-            Point left, right;
-            left = new Point();
-            right = new Point();
+            Point start, end;
+            start = new Point();
+            end = new Point();
             // Ii is held as a multiple of In and is scaled to amperes here only while the curve is
             // built. It is divided back further down, so both steps must stay paired or each
             // redraw would multiply it again.
             Ii = Ii * In;
-            List<Point> test1 = new List<Point>
+            List<Point> points1 = new List<Point>
             {
             new Point(1.01*In, 7200 ),
             new Point(1.05*In, 2000),
@@ -188,7 +188,7 @@ namespace Guider
             new Point(1.27*In, 2000),
             new Point(1.18*In, 7200),
             };
-            List<Point> test2 = new List<Point>
+            List<Point> points2 = new List<Point>
             {
             new Point(1.01*In, 7200 ),
             new Point(1.04*In, 1000),
@@ -218,7 +218,7 @@ namespace Guider
             new Point(1.39*In, 2000),
             new Point(1.27*In, 7200),
             };
-            List<Point> test3 = new List<Point>
+            List<Point> points3 = new List<Point>
             {
             new Point(1.01*In, 7200 ),
             new Point(1.06*In, 2000),
@@ -247,7 +247,7 @@ namespace Guider
             new Point(1.32*In, 2000),
             new Point(1.21*In, 7200),
             };
-            List<Point> test4 = new List<Point>
+            List<Point> points4 = new List<Point>
             {
             new Point(1.01*In, 7200 ),
             new Point(1.03*In, 2000),
@@ -276,7 +276,7 @@ namespace Guider
             new Point(1.32*In,2000),
             new Point(1.23*In, 7200),
             };
-            List<Point> test5 = new List<Point>
+            List<Point> points5 = new List<Point>
             {
             new Point(1.1*In, 7200 ),
             new Point(1.14*In, 2400),
@@ -303,7 +303,7 @@ namespace Guider
             new Point(1.36*In, 2400),
             new Point(1.32*In, 7200),
             };
-            List<Point> test = new List<Point>();
+            List<Point> points = new List<Point>();
             // The last character of the display alias picks the table: 'B', 'C' or 'D'. Any other
             // character falls to the default branch, which chooses between the remaining two
             // tables by a substring of the alias.
@@ -311,20 +311,20 @@ namespace Guider
             switch (curveType)
             {
                 case 'B':
-                    test = test1;
+                    points = points1;
                     break;
                 case 'C':
-                    test = test2;
+                    points = points2;
                     break;
                 case 'D':
-                    test = test3;
+                    points = points3;
                     break;
                 default:
                     {
                         if (alias.Contains("RPC-10*In"))
-                            test = test4;
+                            points = points4;
                         else
-                            test = test5;
+                            points = points5;
                         break;
                     }
             }
@@ -333,14 +333,14 @@ namespace Guider
             // bottom, so 0.01 s sits at Height-20 and 10000 s at the top.
             double[] transRec = { 50.0, canvas.Height - 20, (canvas.Width - 50) / 5, (canvas.Height - 20) / 6 };
 
-            for (int i = 0; i < test.Count; ++i)
+            for (int i = 0; i < points.Count; ++i)
             {
-                double x1 = Math.Log10(test[i].X) * transRec[2] + transRec[0];
-                double y1 = transRec[1] - (Math.Log10(test[i].Y) + 2) * transRec[3];
-                test[i] = new Point(x1, y1);
+                double x1 = Math.Log10(points[i].X) * transRec[2] + transRec[0];
+                double y1 = transRec[1] - (Math.Log10(points[i].Y) + 2) * transRec[3];
+                points[i] = new Point(x1, y1);
             }
             List<Point> ctrlP = new List<Point>();
-            for (int i = 0; i < test.Count; ++i)
+            for (int i = 0; i < points.Count; ++i)
             {
                 Point c1, c2;
                 c1 = new Point();
@@ -349,20 +349,20 @@ namespace Guider
                 // neighbours. They are shifted so the point sits at their mean, then pulled 60% of
                 // the way towards the point. ctrlP[2i] leads out of point i and ctrlP[2i+1] leads
                 // into point i+1.
-                c1 = (i == 0) ? test[0] : average(test[i - 1], test[i]);
-                c2 = (i == test.Count - 1) ? test[test.Count - 1] : average(test[i], test[i + 1]);
+                c1 = (i == 0) ? points[0] : average(points[i - 1], points[i]);
+                c2 = (i == points.Count - 1) ? points[points.Count - 1] : average(points[i], points[i + 1]);
 
                 Point avg = average(c1, c2);
-                Point offset = sub(test[i], avg);
-                c1 = mul(add(c1, offset), test[i], 0.6);
-                c2 = mul(add(c2, offset), test[i], 0.6);
+                Point offset = sub(points[i], avg);
+                c1 = mul(add(c1, offset), points[i], 0.6);
+                c2 = mul(add(c2, offset), points[i], 0.6);
                 ctrlP.Add(c1);
                 ctrlP.Add(c2);
             }
 
             PathFigure pf = new PathFigure();
-            pf.StartPoint = test[0];
-            for (int i = 1; i < test.Count; ++i)
+            pf.StartPoint = points[0];
+            for (int i = 1; i < points.Count; ++i)
             {
                 // Indices 10 to 16 hold the vertical drop, the two arcs and the flat run at the
                 // bottom of the band. These points get straight or arc segments instead of Bezier
@@ -371,21 +371,21 @@ namespace Guider
                 {
                     // The segment ending at point i uses the outgoing control point of i-1 (index
                     // 2i-1) and the incoming control point of i (index 2i).
-                    BezierSegment bs = new BezierSegment(ctrlP[i * 2 - 1], ctrlP[i * 2], test[i], true);
+                    BezierSegment bs = new BezierSegment(ctrlP[i * 2 - 1], ctrlP[i * 2], points[i], true);
                     bs.IsSmoothJoin = true;
                     pf.Segments.Add(bs);
                 }
                 double[] lineIndex = { 10, 12, 13, 14, 16 };
                 if (lineIndex.Contains(i))
                 {
-                    LineSegment ls = new LineSegment(test[i], true);
+                    LineSegment ls = new LineSegment(points[i], true);
                     pf.Segments.Add(ls);
                 }
                 double[] arcIndex = { 11, 15 };
                 if (arcIndex.Contains(i))
                 {
                     ArcSegment arc = new ArcSegment();
-                    arc.Point = test[i];
+                    arc.Point = points[i];
                     // The arc radii are log10(2) and log10(2.5) decades measured on the y scale.
                     // For example, with transRec[3]=100 the radius is about 30.1 or 39.8 units.
                     double r = (i == 11) ? Math.Log10(2) : Math.Log10(2.5);
@@ -406,14 +406,14 @@ namespace Guider
             // The label's connection line starts on one of points 4 to 7. It is offset 30 to 99
             // units to a random side and 10 to 79 units downward, so its position changes on every
             // redraw.
-            left = test[rand.Next(4, 8)];
-            right = new Point(left.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1), left.Y + rand.Next(10, 80));
+            start = points[rand.Next(4, 8)];
+            end = new Point(start.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1), start.Y + rand.Next(10, 80));
 
             data.MainCurve.Data = pg;
-            data.ConnectionLine.X1 = left.X;
-            data.ConnectionLine.Y1 = left.Y;
-            data.ConnectionLine.X2 = right.X;
-            data.ConnectionLine.Y2 = right.Y;
+            data.ConnectionLine.X1 = start.X;
+            data.ConnectionLine.Y1 = start.Y;
+            data.ConnectionLine.X2 = end.X;
+            data.ConnectionLine.Y2 = end.Y;
         }
 
         /// <summary>
@@ -438,14 +438,14 @@ namespace Guider
         /// </summary>
         public void Set(IMeta meta)
         {
-            RPMeta temp = (RPMeta)meta;
-            p.boxIn.Text = temp.In;
-            p.boxIi.Text = temp.Ii;
-            data.CurrentStatus = temp.CurrentStatus;
+            RPMeta saved = (RPMeta)meta;
+            p.boxIn.Text = saved.In;
+            p.boxIi.Text = saved.Ii;
+            data.CurrentStatus = saved.CurrentStatus;
 
             initParasFromControls();
             initCurve();
-            if (temp.CurrentStatus == DataFormat.Status.Selected)
+            if (saved.CurrentStatus == DataFormat.Status.Selected)
             {
                 BeSelected();
             }
@@ -463,9 +463,7 @@ namespace Guider
         public FormattedText GetFormattedParas()
         {
             // The alias is left-aligned in 18 characters so captions line up in the export.
-            string contents = String.Format("{0,-18}: In={1}A", alias, In);
-
-            return new FormattedText(contents, CultureInfo.GetCultureInfo(MLanguage.CurrentLang),
+            return new FormattedText(String.Format("{0,-18}: In={1}A", alias, In), CultureInfo.GetCultureInfo(MLanguage.CurrentLang),
                 System.Windows.FlowDirection.LeftToRight, new Typeface("Arial"), 18, Brushes.Black);
         }
 
