@@ -67,14 +67,14 @@ namespace Guider
             this.canvas = canvas;
             this.name = name;
             this.aliasOrg = alias;
-            string[] s0 = alias.Split('-');
-            string[] s1 = s0[1].Split('/');
+            string[] aliasParts = alias.Split('-');
+            string[] modelParts = aliasParts[1].Split('/');
             // This assumes at least five '-' parts in the alias. Fewer parts throw here or at
-            // s0[4].
-            this.alias = "ACB-" + s1[0] + "-" + s0[3];
-            if (s1.Length > 1)
+            // aliasParts[4].
+            this.alias = "ACB-" + modelParts[0] + "-" + aliasParts[3];
+            if (modelParts.Length > 1)
             {
-                this.alias = this.alias + "-" + s1[1];
+                this.alias = this.alias + "-" + modelParts[1];
             }
             
             this.grid = grid;
@@ -86,7 +86,7 @@ namespace Guider
             // initPanel.
             TrArray = trList[2];
 
-            string curveName = this.alias + "-" + s0[4];
+            string curveName = this.alias + "-" + aliasParts[4];
             data = new CurveData(name, curveName, this.canvas); //initial value must be set followd by the initCurve function
             data.MainCurve.MouseDown += this.MainCurve_MouseDown;
             data.DelButton.Click += new RoutedEventHandler(DelButton_Click);
@@ -180,7 +180,7 @@ namespace Guider
             p.curveCombox.Items.Clear();
             p.curveCombox.ItemsSource = list;
             p.curveCombox.SelectedIndex = curveType = 2;
-            p.curveCombox.SelectionChanged += new SelectionChangedEventHandler(ComoBox_SelectionChanged);
+            p.curveCombox.SelectionChanged += new SelectionChangedEventHandler(curveCombox_SelectionChanged);
 
             return panel;
         }
@@ -231,27 +231,27 @@ namespace Guider
                     box.Text = Tools.GetNext(double.Parse(box.Text), IsdArray, arrowDirection).ToString();
                     break;
                 case "boxTsd":
-                    string temp;
+                    string tsdText;
                     if (box.Text == "OFF")
-                        temp = "-1";
+                        tsdText = "-1";
                     else
-                        temp = box.Text;
-                    temp = Tools.GetNext(double.Parse(temp), TsdArray, arrowDirection).ToString();
-                    box.Text = temp == "-1" ? "OFF" : temp;
+                        tsdText = box.Text;
+                    tsdText = Tools.GetNext(double.Parse(tsdText), TsdArray, arrowDirection).ToString();
+                    box.Text = tsdText == "-1" ? "OFF" : tsdText;
                     break;
                 case "boxI2t":
                     box.Text = Tools.GetNext(box.Text == "ON" ? 1 : 0, I2tArray, arrowDirection).ToString() == "1" ? "ON" : "OFF";
                     break;
                 case "boxIi":
-                    string str;
+                    string iiText;
                     if (box.Text == "OFF")
-                        str = "-1";
+                        iiText = "-1";
                     else
-                        str = box.Text;
-                    str = Tools.GetNext(double.Parse(str), IiArray, arrowDirection).ToString();
+                        iiText = box.Text;
+                    iiText = Tools.GetNext(double.Parse(iiText), IiArray, arrowDirection).ToString();
                     // The unit label follows the same over-15-means-kA rule as initCurve.
-                    p.label4.Content = double.Parse(str) > 15 ? "kA" : "In";
-                    box.Text = str == "-1" ? "OFF" : str;
+                    p.label4.Content = double.Parse(iiText) > 15 ? "kA" : "In";
+                    box.Text = iiText == "-1" ? "OFF" : iiText;
                     break;
             }
 
@@ -259,7 +259,7 @@ namespace Guider
             initCurve();
         }
 
-        void ComoBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        void curveCombox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             curveType = p.curveCombox.SelectedIndex;
             TrArray = trList[curveType];
@@ -318,7 +318,7 @@ namespace Guider
 
             In = double.Parse(selectedNode["In"]["value"].InnerText);
 
-            //1: Get Ir value and IrArray
+            // Get Ir value and IrArray
             Ir = double.Parse(selectedNode["Ir"]["value"].InnerText);
             string[] strArray = selectedNode["Ir"]["array"].InnerText.Split('*');
             IrArray = new double[strArray.Length];
@@ -327,12 +327,12 @@ namespace Guider
                 IrArray[i] = double.Parse(strArray[i]);
             }
 
-            //2: Get Tr value
+            // Get Tr value
             Tr = double.Parse(selectedNode["Tr"]["value"].InnerText);
             // The Tr step array is read but not used. TrArray comes from trList instead.
             strArray = selectedNode["Tr"]["array"].InnerText.Split('*');
 
-            //3: Get Isd value and IsdArray
+            // Get Isd value and IsdArray
             Isd = double.Parse(selectedNode["Isd"]["value"].InnerText);
             strArray = selectedNode["Isd"]["array"].InnerText.Split('*');
             IsdArray = new double[strArray.Length];
@@ -341,7 +341,7 @@ namespace Guider
                 IsdArray[i] = double.Parse(strArray[i]);
             }
 
-            //4: Get Tsd value and TsdArray
+            // Get Tsd value and TsdArray
             Tsd = double.Parse(selectedNode["Tsd"]["value"].InnerText);
             strArray = selectedNode["Tsd"]["array"].InnerText.Split('*');
             TsdArray = new double[strArray.Length];
@@ -350,7 +350,7 @@ namespace Guider
                 TsdArray[i] = double.Parse(strArray[i]);
             }
 
-            //5: Get I2t value and I2tArray
+            // Get I2t value and I2tArray
             I2t = double.Parse(selectedNode["I2t"]["value"].InnerText);
             strArray = selectedNode["I2t"]["array"].InnerText.Split('*');
             I2tArray = new double[strArray.Length];
@@ -359,7 +359,7 @@ namespace Guider
                 I2tArray[i] = double.Parse(strArray[i]);
             }
 
-            //6: Get Ii value and IiArray
+            // Get Ii value and IiArray
             Ii = double.Parse(selectedNode["Ii"]["value"].InnerText);
             strArray = selectedNode["Ii"]["array"].InnerText.Split('*');
             IiArray = new double[strArray.Length];
@@ -397,9 +397,9 @@ namespace Guider
             PointCollection LTPoints1 = new PointCollection();
             PointCollection LTPoints2 = new PointCollection();
 
-            //1: LTPoints process
-            double minValueOfI = Math.Log10(Convert.ToDouble(100000) / Ir) / 500;
-            double DeltaI = Tools.getDelta(minValueOfI, Ir);
+            // LTPoints process
+            double logStep = Math.Log10(100000 / Ir) / 500;
+            double DeltaI = Tools.getDelta(logStep, Ir);
             LTPoints1.Add(new Point(1.05 * Ir, 7200));
             LTPoints2.Add(new Point(1.3 * Ir, 7200));
             // The upper edge starts with a vertical line at 1.3·Ir. Later upper points are kept
@@ -408,7 +408,7 @@ namespace Guider
             for (double i = 1.05 * Ir; i < 100000; i += DeltaI)
             {
                
-                DeltaI = Tools.getDelta(minValueOfI, i);
+                DeltaI = Tools.getDelta(logStep, i);
                 double y = formula(curveType, 1, (1.1 * i), Ir, 0.9 * Tr);
                 // Times outside 0.01 s to 10000 s fall off the chart and are skipped.
                 if (y > 0.01 && y < 10000)
@@ -423,7 +423,7 @@ namespace Guider
                 }
             }
 
-            //2: STPoints process
+            // STPoints process
             PointCollection STPoints1 = new PointCollection();
             PointCollection STPoints2 = new PointCollection();
             double maxPointOfX = 15 * Ir;
@@ -434,11 +434,11 @@ namespace Guider
                     // With I2t ON, type 5 switches to the I2t law (case 6) for the short-time ramp
                     // only. It is restored after the loop so the stored curve type is unchanged.
                     curveType = curveType == 5 ? 6 : curveType;
-                    minValueOfI = Math.Log10((maxPointOfX + 1) / Isd) / 500;
-                    DeltaI = Tools.getDelta(minValueOfI, Isd);
+                    logStep = Math.Log10((maxPointOfX + 1) / Isd) / 500;
+                    DeltaI = Tools.getDelta(logStep, Isd);
                     for (double i = 0.9 * Isd; i <= 1.1 * maxPointOfX; i += DeltaI)
                     {
-                        DeltaI = Tools.getDelta(minValueOfI, i);
+                        DeltaI = Tools.getDelta(logStep, i);
                         double y = formula(curveType, 0.1, 1.1 * i, Ir, 0.9 * Tr);
                         // The I2t ramp is floored at the Tsd band edge, so the short-time curve
                         // never drops below the flat delay.
@@ -472,7 +472,7 @@ namespace Guider
                 STPoints2.Add(new Point(100000, 1.1 * Tsd));
             }
 
-            //3: Inst process
+            // Inst process
             PointCollection Inst1 = new PointCollection();
             PointCollection Inst2 = new PointCollection();
             // Ii equal to -In means the instantaneous setting is OFF, so no instantaneous band is
@@ -491,7 +491,7 @@ namespace Guider
                 Inst2.Add(new Point(100000, 0.1));
             }
 
-            //4: Merge LT, ST and Inst points
+            // Merge LT, ST and Inst points
             PointCollection LTSTPoints1 = new PointCollection();
             PointCollection LTSTPoints2 = new PointCollection();
             foreach (Point item in LTPoints1)
@@ -664,9 +664,8 @@ namespace Guider
             string text = string.Format("{0,-18}: In={1}A, Ir={2}In, Tr={3}s, Curve={8}, Isd={4}Ir, Tsd={5}s, I2t={6}, Ii={7}",
                         this.alias, this.In, this.Ir, this.Tr, this.Isd, this.Tsd, (this.I2t == 1)?"ON":"OFF",
                         this.Ii == -1 ? "OFF" : this.Ii + (this.Ii > 15 ? "kA" : "In"), p.curveCombox.SelectedValue);
-            FormattedText text1 = new FormattedText(text, CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), System.Windows.FlowDirection.LeftToRight,
+            return new FormattedText(text, CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), System.Windows.FlowDirection.LeftToRight,
                                         new Typeface("Arial"), 18,Brushes.Black);
-            return text1;
         }
         //------------------Private Function--------------\\
         double formula(int type, double k, double I, double Ir, double Tr)

@@ -51,19 +51,19 @@ namespace Guider
 
             // The alias must have at least five '-' separated fields, and the second may hold a
             // '/'; fewer fields makes this throw.
-            string[] strs = alias.Split('-');
-            string[] devarts = strs[1].Split('/');
-            this.alias = "ACB-" + devarts[0] + "-" + strs[3];
-            if (devarts.Length > 1)
+            string[] aliasParts = alias.Split('-');
+            string[] modelParts = aliasParts[1].Split('/');
+            this.alias = "ACB-" + modelParts[0] + "-" + aliasParts[3];
+            if (modelParts.Length > 1)
             {
-                this.alias += "-"+ devarts[1];
+                this.alias += "-"+ modelParts[1];
             }
 
             this.grid = grid;
             InitParasFromXml();
             panel = initPanel();
-            string temp = this.alias + "-" + strs[4];
-            data = new DataFormat.CurveData(name, temp, canvas);
+            string curveName = this.alias + "-" + aliasParts[4];
+            data = new DataFormat.CurveData(name, curveName, canvas);
             data.MainCurve.MouseDown += new MouseButtonEventHandler(MainCurve_MouseDown);
             data.DelButton.Click += new RoutedEventHandler(DelButton_Click);
             initCurve();
@@ -141,7 +141,7 @@ namespace Guider
             // The curve index is set to EIT(24) before the handler is attached, so loading does
             // not trigger the curve reset.
             p.curveCombox.SelectedIndex = curveType = 3;
-            p.curveCombox.SelectionChanged += new SelectionChangedEventHandler(ComoBox_SelectionChanged);
+            p.curveCombox.SelectionChanged += new SelectionChangedEventHandler(curveCombox_SelectionChanged);
             return sp;
         }
         private void Button_Click(object sender, RoutedEventArgs e)
@@ -153,10 +153,10 @@ namespace Guider
 
             // Button names must take the form "<Param>_Add" or "<Param>_Reduce", and each needs a
             // matching "box<Param>" text box in the panel.
-            string paraName = "box" + button.Name.Split('_')[0];
+            string boxName = "box" + button.Name.Split('_')[0];
 
-            TextBox box = p.grid.FindName(paraName) as TextBox;
-            switch (paraName)
+            TextBox box = p.grid.FindName(boxName) as TextBox;
+            switch (boxName)
             {
                 case "boxIr":
                     box.Text = Tools.GetNext(double.Parse(box.Text), IrArray, addORreduce).ToString();
@@ -179,13 +179,13 @@ namespace Guider
                     // OFF is kept as -1 in the step arrays, so it is changed to -1 before stepping
                     // and changed back after.
                     string tsdText = box.Text == "OFF" ? "-1" : box.Text;
-                    string temp = Tools.GetNext(double.Parse(tsdText), TsdArray, addORreduce).ToString();
-                    box.Text = temp == "-1" ? "OFF" : temp;
+                    string newTsd = Tools.GetNext(double.Parse(tsdText), TsdArray, addORreduce).ToString();
+                    box.Text = newTsd == "-1" ? "OFF" : newTsd;
 
                     // When Tsd is OFF, the Isd and I2t controls are turned off because they have
                     // no effect. The I2t buttons also stay off while Tr is 5 or 10.
-                    p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.boxIsd.IsEnabled = p.boxI2t.IsEnabled = (temp == "-1") ? false : true;
-                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (temp == "-1" || p.boxTr.Text == "10" || p.boxTr.Text == "5") ? false : true;
+                    p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.boxIsd.IsEnabled = p.boxI2t.IsEnabled = (newTsd == "-1") ? false : true;
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (newTsd == "-1" || p.boxTr.Text == "10" || p.boxTr.Text == "5") ? false : true;
                     break;
                 case "boxI2t":
                     string i2tText = box.Text == "ON" ? "1" : "0";
@@ -194,9 +194,9 @@ namespace Guider
                     break;
                 case "boxIi":
                     string iiText = box.Text == "OFF" ? "-1" : box.Text;
-                    string temp1 = Tools.GetNext(double.Parse(iiText), IiArray, addORreduce).ToString();
-                    p.boxIi.IsEnabled = (temp1 == "-1") ? false : true;
-                    box.Text = temp1 == "-1" ? "OFF" : temp1;
+                    string newIi = Tools.GetNext(double.Parse(iiText), IiArray, addORreduce).ToString();
+                    p.boxIi.IsEnabled = (newIi == "-1") ? false : true;
+                    box.Text = newIi == "-1" ? "OFF" : newIi;
                     break;
                 default: break;
             }
@@ -205,7 +205,7 @@ namespace Guider
             initParasFromControls();
             initCurve();
         }
-        private void ComoBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void curveCombox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             curveType = p.curveCombox.SelectedIndex;
             // Every curve type except EIT(250) uses 0.5 as the minimum long-time delay; EIT(250)
@@ -346,7 +346,7 @@ namespace Guider
         {
             PointCollection pc = new PointCollection();
 
-            PointCollection p0 = new PointCollection(), end = new PointCollection();
+            PointCollection outPoints1 = new PointCollection(), outPoints2 = new PointCollection();
 
             // Ir and Isd arrive as multiples (Ir of In, Isd of Ir) and are turned into amperes
             // here; lines 468-470 undo this in reverse order, so both blocks must stay paired or
@@ -377,7 +377,7 @@ namespace Guider
             _t = _t > UpperRight ? UpperRight : _t;
             highCurve.Add(new Point(1.2 * Ir, _t));
             double ii = 1.05 * Ir;
-            while (ii < (double)100000)
+            while (ii < 100000)
             {
                 d = Tools.getDelta(h, ii);
                 double t = longFunction(Ir, 0.9 * Tr, 1.1 * ii);
@@ -399,26 +399,26 @@ namespace Guider
             }
             PointCollection highDCurve = new PointCollection();
             PointCollection lowDCurve = new PointCollection();
-            if ((double)Tsd != -1)
+            if (Tsd != -1)
             {
-                if ((double)I2t == 1)
+                if (I2t == 1)
                 {
                     // With I2t on, the short-delay edge follows a falling curve from 0.9*Isd up to
                     // 11*Ir, over about 200 log steps.
-                    double h1 = Math.Log10((double)11 * (double)Ir / (double)Isd) / 200;
-                    double d1 = Tools.getDelta(h1, (double)Isd);
-                    double ii1 = 0.9 * (double)Isd;
-                    while (ii1 < (double)11 * (double)Ir)
+                    double h1 = Math.Log10(11 * Ir / Isd) / 200;
+                    double d1 = Tools.getDelta(h1, Isd);
+                    double ii1 = 0.9 * Isd;
+                    while (ii1 < 11 * Ir)
                     {
                         d1 = Tools.getDelta(h1, ii1);
-                        double t1 = shortFunction((double)Ir, 0.9 * (double)Tsd, 1.1 * ii1);
+                        double t1 = shortFunction(Ir, 0.9 * Tsd, 1.1 * ii1);
                         // The fast edge of the I2t curve stops at 9*Ir, and the flat part from
                         // line 386 takes over from there.
-                        if ((double)ii1 < (double)9 * (double)Ir)
+                        if (ii1 < 9 * Ir)
                             highDCurve.Add(new Point(ii1, t1));
-                        if ((double)ii1 > 1.1 * (double)Isd)
+                        if (ii1 > 1.1 * Isd)
                         {
-                            t1 = shortFunction((double)Ir, 1.1 * (double)Tsd, 0.9 * ii1);
+                            t1 = shortFunction(Ir, 1.1 * Tsd, 0.9 * ii1);
                             lowDCurve.Add(new Point(ii1, t1));
                         }
                         ii1 += d1;
@@ -428,31 +428,31 @@ namespace Guider
                 {
                     // With I2t off, each edge is a flat line starting at Isd and Tsd with a ±10%
                     // tolerance.
-                    highDCurve.Add(new Point((double)0.9 * (double)Isd, (double)0.9 * (double)Tsd));
-                    lowDCurve.Add(new Point((double)1.1 * (double)Isd, (double)1.1 * (double)Tsd));
+                    highDCurve.Add(new Point(0.9 * Isd, 0.9 * Tsd));
+                    lowDCurve.Add(new Point(1.1 * Isd, 1.1 * Tsd));
                 }
                 // Past 9*Ir (fast edge) and 11*Ir (slow edge) the short delay is a fixed time out
                 // to 100000 A.
-                highDCurve.Add(new Point(9 * (double)(double)Ir, (double)0.9 * (double)Tsd));
-                lowDCurve.Add(new Point(11 * (double)(double)Ir, (double)1.1 * (double)Tsd));
-                highDCurve.Add(new Point(100000, (double)0.9 * (double)Tsd));
-                lowDCurve.Add(new Point(100000, (double)1.1 * (double)Tsd));
+                highDCurve.Add(new Point(9 * Ir, 0.9 * Tsd));
+                lowDCurve.Add(new Point(11 * Ir, 1.1 * Tsd));
+                highDCurve.Add(new Point(100000, 0.9 * Tsd));
+                lowDCurve.Add(new Point(100000, 1.1 * Tsd));
             }
             //line
             PointCollection lowInstantCurve = new PointCollection();//瞬动限值，左半边
             PointCollection highInstantCurve = new PointCollection();//瞬动限值，右半边
             // Ii was scaled by In above, so OFF shows up as -In, not -1.
-            if ((double)Ii != -1 * In)
+            if (Ii != -1 * In)
             {
                 // The upper instantaneous edge is held at 100000 A, which is the right end of the
                 // chart.
-                double IiMax = 1.15 * (double)Ii > ((double)100000) ? ((double)100000) : 1.15 * (double)Ii;
-                lowInstantCurve.Add(new Point((double)0.85 * (double)Ii, UpperRight));
-                highInstantCurve.Add(new Point((double)IiMax, UpperRight));
-                lowInstantCurve.Add(new Point((double)0.85 * (double)Ii, 0.05));
-                highInstantCurve.Add(new Point((double)IiMax, 0.1));
-                lowInstantCurve.Add(new Point((double)100000, 0.05));
-                highInstantCurve.Add(new Point((double)100000, 0.1));
+                double IiMax = 1.15 * Ii > 100000 ? 100000 : 1.15 * Ii;
+                lowInstantCurve.Add(new Point(0.85 * Ii, UpperRight));
+                highInstantCurve.Add(new Point(IiMax, UpperRight));
+                lowInstantCurve.Add(new Point(0.85 * Ii, 0.05));
+                highInstantCurve.Add(new Point(IiMax, 0.1));
+                lowInstantCurve.Add(new Point(100000, 0.05));
+                highInstantCurve.Add(new Point(100000, 0.1));
             }
 
             //end of line
@@ -462,14 +462,14 @@ namespace Guider
             {
                 // Long-delay points are kept only up to the start of the short-delay edge; with
                 // short delay OFF the list is empty and the whole long-delay curve is kept.
-                if (highDCurve.Count == 0 || p.X <= (double)highDCurve[0].X)
+                if (highDCurve.Count == 0 || p.X <= highDCurve[0].X)
                 {
                     hc.Add(p);
                 }
             }
             foreach (Point p in highCurve)
             {
-                if (lowDCurve.Count == 0 || p.X <= (double)lowDCurve[0].X)
+                if (lowDCurve.Count == 0 || p.X <= lowDCurve[0].X)
                 {
                     lc.Add(p);
                 }
@@ -479,13 +479,13 @@ namespace Guider
             {
                 // Each short-delay point is capped at the last time already in the edge, so the
                 // band never steps up where it passes from long delay to short delay.
-                double y = hc[(int)hc.Count - 1].Y < p.Y ? hc[(int)hc.Count - 1].Y : p.Y;
-                hc.Add(new Point((double)p.X, (double)y));
+                double y = hc[hc.Count - 1].Y < p.Y ? hc[hc.Count - 1].Y : p.Y;
+                hc.Add(new Point(p.X, y));
             }
             foreach (Point p in lowDCurve)
             {
-                double y = lc[(int)lc.Count - 1].Y < p.Y ? lc[(int)lc.Count - 1].Y : p.Y;
-                lc.Add(new Point((double)p.X, (double)y));
+                double y = lc[lc.Count - 1].Y < p.Y ? lc[lc.Count - 1].Y : p.Y;
+                lc.Add(new Point(p.X, y));
             }
 
             foreach (Point p in hc)
@@ -495,55 +495,55 @@ namespace Guider
                 // ends where the instantaneous band starts.
                 if (lowInstantCurve.Count != 0 && !(p.X < lowInstantCurve[1].X && p.Y > lowInstantCurve[1].Y))
                     continue;
-                p0.Add(p);
+                outPoints1.Add(p);
             }
             foreach (Point p in lc)
             {
                 // Same clipping for the upper edge, against the corner (IiMax, 0.1).
                 if (highInstantCurve.Count != 0 && !(p.X < highInstantCurve[1].X && p.Y > highInstantCurve[1].Y))
                     continue;
-                end.Add(p);
+                outPoints2.Add(p);
             }
 
             foreach (Point p in lowInstantCurve)
             {
-                double y = p0.Count != 0 && (double)p0[(int)p0.Count - 1].Y < (double)p.Y ? (double)p0[(int)p0.Count - 1].Y : (double)p.Y;
-                p0.Add(new Point((double)p.X, (double)y));
+                double y = outPoints1.Count != 0 && outPoints1[outPoints1.Count - 1].Y < p.Y ? outPoints1[outPoints1.Count - 1].Y : p.Y;
+                outPoints1.Add(new Point(p.X, y));
             }
             foreach (Point p in highInstantCurve)
             {
-                double y = end.Count != 0 && (double)end[(int)end.Count - 1].Y < (double)p.Y ? (double)end[(int)end.Count - 1].Y : (double)p.Y;
-                end.Add(new Point((double)p.X, (double)y));
+                double y = outPoints2.Count != 0 && outPoints2[outPoints2.Count - 1].Y < p.Y ? outPoints2[outPoints2.Count - 1].Y : p.Y;
+                outPoints2.Add(new Point(p.X, y));
             }
-            // The upper edge is appended in reverse, so p0 traces the lower edge left to right and
-            // then back along the upper edge, giving one outline for the band.
-            for (int i = (int)end.Count - 1; i >= 0; i--)
+            // The upper edge is appended in reverse, so outPoints1 traces the lower edge left to
+            // right and then back along the upper edge, giving one outline for the band.
+            for (int i = outPoints2.Count - 1; i >= 0; i--)
             {
-                p0.Add(end[i]);
+                outPoints1.Add(outPoints2[i]);
             }
             // Converts to canvas units: 5 decades of current across the width after a 50-pixel
             // margin, and 6 decades of time from 0.01 s (log of -2) up, 20 pixels above the
             // bottom.
             double[] visualPara = { 50, canvas.Height - 20, (canvas.Width - 50) / 5, (canvas.Height - 20) / 6 };
-            for (int i = 0; i < p0.Count; i++)
+            for (int i = 0; i < outPoints1.Count; i++)
             {
-                double dataX = Math.Log10((double)p0[i].X) * visualPara[2] + visualPara[0];
-                double dataY = (double)visualPara[1] - ((double)Math.Log10((double)p0[i].Y) + 2) * visualPara[3];
-                p0[i] = new Point((double)dataX, (double)dataY);
+                double dataX = Math.Log10(outPoints1[i].X) * visualPara[2] + visualPara[0];
+                double dataY = visualPara[1] - (Math.Log10(outPoints1[i].Y) + 2) * visualPara[3];
+                outPoints1[i] = new Point(dataX, dataY);
             }
             // Isd must be divided back before Ir, because it was scaled by the ampere value of Ir;
             // reversing the order leaves Isd wrong by a factor of In.
             Isd = Isd / Ir;
             Ir = Ir / In;
             Ii = Ii / In;
-            // The label line starts at a random point among indexes 10 to 29, so p0 must hold at
-            // least 30 points or this throws.
-            Point stPoint = p0[rand.Next(10, 30)];
+            // The label line starts at a random point among indexes 10 to 29, so outPoints1 must
+            // hold at least 30 points or this throws.
+            Point stPoint = outPoints1[rand.Next(10, 30)];
             // The label end is shifted randomly by 30-99 px to the left or right and 10-79 px
             // down.
             Point endPoint = new Point(stPoint.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1), stPoint.Y + rand.Next(10, 80));
 
-            pc = p0;
+            pc = outPoints1;
             PolyLineSegment pls = new PolyLineSegment(pc, true);
             PathGeometry pg = new PathGeometry();
             PathFigure pf1 = new PathFigure();
@@ -601,9 +601,8 @@ namespace Guider
         {
             string parameters = string.Format("{0,-18}: In={1}A, Ir={2}In, Tr={3}s, Curve={8}, Isd={4}Ir, Tsd={5}s, I2t={6}, Ii={7}In",
                 alias, In, Ir, Tr, Isd, Tsd, (I2t == 1d ? "ON" : "OFF"), Ii, p.curveCombox.SelectedValue);
-            FormattedText ft = new FormattedText(parameters, System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), FlowDirection.LeftToRight,
+            return new FormattedText(parameters, System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang), FlowDirection.LeftToRight,
                                                 new Typeface("Arial"), 18, Brushes.Black);
-            return ft;
         }
         private double longFunction(double Ir, double Tr, double i)
         {
@@ -614,14 +613,14 @@ namespace Guider
                     // Tr=1 at 1600 A gives 5*800*1/800 = 5 s.
                     return ((Math.Pow(6, 0.5) - 1) * Math.Pow(Ir, 0.5) * Tr / (Math.Pow(i, 0.5) - Math.Pow(Ir, 0.5)));
                 case 1://VIT
-                    return (double)5 * Ir * Tr / (i - Ir);
+                    return 5 * Ir * Tr / (i - Ir);
                 case 2://EIT(250)
-                    return (double)3 * Math.Pow(Ir, 2) * Tr / (Math.Pow(i, 2) - Math.Pow(Ir, 2));
+                    return 3 * Math.Pow(Ir, 2) * Tr / (Math.Pow(i, 2) - Math.Pow(Ir, 2));
                 case 3://EIT(24)
-                    return (double)35 * Math.Pow(Ir, 2) * Tr / (Math.Pow(i, 2) - Math.Pow(Ir, 2));
+                    return 35 * Math.Pow(Ir, 2) * Tr / (Math.Pow(i, 2) - Math.Pow(Ir, 2));
                 case 4://HVF(4)
                 case 5://HVF(24)
-                    return (double)1295 * Math.Pow(Ir, 4) * Tr / (Math.Pow(i, 4) - Math.Pow(Ir, 4));
+                    return 1295 * Math.Pow(Ir, 4) * Tr / (Math.Pow(i, 4) - Math.Pow(Ir, 4));
                 default:
                     return Tr;
             }

@@ -45,12 +45,12 @@ namespace Guider
             this.aliasOrg = alias;
             // The alias must split into at least five '-' parts. Part 1 may hold "type/suffix",
             // and part 4 is added only to the displayed alias, not to the one saved.
-            string[] tempStr = alias.Split('-');
-            string[] typeAmpSig = tempStr[1].Split('/');
-            this.alias = "ACB-" + typeAmpSig[0] + "-" + tempStr[3];
-            if (typeAmpSig.Length > 1)
+            string[] aliasParts = alias.Split('-');
+            string[] modelParts = aliasParts[1].Split('/');
+            this.alias = "ACB-" + modelParts[0] + "-" + aliasParts[3];
+            if (modelParts.Length > 1)
             {
-                this.alias += "-" + typeAmpSig[1];
+                this.alias += "-" + modelParts[1];
             }
             this.grid = grid;
             // init parameters from XML file
@@ -60,7 +60,7 @@ namespace Guider
 
             // The panel was built from the shorter this.alias, so boxId shows it without the last
             // part, while CurveData gets the longer name.
-            alias = this.alias + "-" + tempStr[4];
+            alias = this.alias + "-" + aliasParts[4];
             data = new CurveData(name, alias, this.canvas);
             data.MainCurve.MouseDown += this.MainCurve_MouseDown;
             data.DelButton.Click += this.DelButton_Click;
@@ -138,7 +138,7 @@ namespace Guider
             // The selection is set before the handler is attached, so building the panel does not
             // fire a redraw or reset Tr.
             p.curveCombox.SelectedIndex = curveType = 2;
-            p.curveCombox.SelectionChanged += this.ComoBox_SelectionChanged;
+            p.curveCombox.SelectionChanged += this.curveCombox_SelectionChanged;
 
             return sPanel;
         }
@@ -149,45 +149,45 @@ namespace Guider
             // Buttons are named "<Param>_Add" or "<Param>_Reduce", and the prefix finds the
             // matching "box<Param>" TextBox. Content ("Add" or "Reduce" style text) is passed as
             // the step direction.
-            string Id = "box" + b.Name.Split('_')[0];
-            TextBox t = p.grid.FindName(Id) as TextBox;
-            switch (Id)
+            string boxName = "box" + b.Name.Split('_')[0];
+            TextBox box = p.grid.FindName(boxName) as TextBox;
+            switch (boxName)
             {
                 case "boxIr":
-                    t.Text = (Tools.GetNext(Double.Parse(t.Text), IrArray, operate)).ToString();
+                    box.Text = (Tools.GetNext(Double.Parse(box.Text), IrArray, operate)).ToString();
                     break;
                 case "boxTr":
-                    t.Text = (Tools.GetNext(Double.Parse(t.Text), TrArray, operate)).ToString();
+                    box.Text = (Tools.GetNext(Double.Parse(box.Text), TrArray, operate)).ToString();
                     // With Tr at 0.5 or 1, I2t is forced OFF and its buttons are disabled. The
                     // comparison is on text, so it depends on how the double formats. With Tsd OFF
                     // the buttons stay disabled.
-                    p.boxI2t.Text = (t.Text == "0.5" || t.Text == "1") ? "OFF" : p.boxI2t.Text;
-                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (t.Text == "0.5" || t.Text == "1" || p.boxTsd.Text == "OFF") ? false : true;
+                    p.boxI2t.Text = (box.Text == "0.5" || box.Text == "1") ? "OFF" : p.boxI2t.Text;
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (box.Text == "0.5" || box.Text == "1" || p.boxTsd.Text == "OFF") ? false : true;
                     break;
                 case "boxIsd":
-                    t.Text = (Tools.GetNext(Double.Parse(t.Text), IsdArray, operate)).ToString();
+                    box.Text = (Tools.GetNext(Double.Parse(box.Text), IsdArray, operate)).ToString();
                     break;
                 case "boxTsd":
                     // "OFF" maps to -1, which is expected as an entry in TsdArray so that stepping
                     // can reach and leave OFF.
-                    string tsdStr = (t.Text == "OFF") ? "-1" : t.Text;
+                    string tsdStr = (box.Text == "OFF") ? "-1" : box.Text;
                     string newTsd = Tools.GetNext(Double.Parse(tsdStr), TsdArray, operate).ToString();
-                    t.Text = (newTsd == "-1") ? "OFF": newTsd;
-                    // add feature : if Tsd is OFF, set all its following box to disabled; the I2t
+                    box.Text = (newTsd == "-1") ? "OFF": newTsd;
+                    // If Tsd is OFF, set all its following box to disabled; the I2t
                     // buttons also stay disabled while Tr is 0.5 or 1.
                     p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.boxIsd.IsEnabled = p.boxI2t.IsEnabled = (newTsd == "-1") ? false : true;
                     p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (newTsd == "-1" || p.boxTr.Text == "0.5" || p.boxTr.Text == "1") ? false : true;
                     break;
                 case "boxI2t":
                     // I2t is stepped as 0/1 through I2tArray and shown as OFF/ON.
-                    string i2tStr = (t.Text == "ON") ? "1" : "0";
-                    t.Text = (Tools.GetNext(Double.Parse(i2tStr), I2tArray, operate).ToString()=="1") ? "ON" : "OFF";
+                    string i2tStr = (box.Text == "ON") ? "1" : "0";
+                    box.Text = (Tools.GetNext(Double.Parse(i2tStr), I2tArray, operate).ToString()=="1") ? "ON" : "OFF";
                     break;
                 case "boxIi":
-                    string iiStr = (t.Text == "OFF") ? "-1" : t.Text;
+                    string iiStr = (box.Text == "OFF") ? "-1" : box.Text;
                     double newIi = Tools.GetNext(Double.Parse(iiStr), IiArray, operate);
                     p.boxIi.IsEnabled = (newIi == -1) ? false : true;
-                    t.Text = (newIi == -1) ? "OFF" : newIi.ToString();
+                    box.Text = (newIi == -1) ? "OFF" : newIi.ToString();
                     break;
                 default:
                     break;
@@ -198,7 +198,7 @@ namespace Guider
             // redraw curve
             initCurve();
         }
-        private void ComoBox_SelectionChanged(Object sender, SelectionChangedEventArgs e)
+        private void curveCombox_SelectionChanged(Object sender, SelectionChangedEventArgs e)
         {
             curveType = p.curveCombox.SelectedIndex;
             // The long-delay floor is 0.5 s for every type.
@@ -567,12 +567,11 @@ namespace Guider
         {
             string tips = string.Format("{0,-18}: In={1}A, Ir={2}In, Tr={3}s, Curve={8}, Isd={4}Ir, Tsd={5}s, I2t={6}, Ii={7}In",
                 alias, In, Ir, Tr, Isd, Tsd, (I2t == 1) ? "ON" : "OFF", Ii, p.curveCombox.SelectedValue);
-            FormattedText ft = new FormattedText(tips,
+            return new FormattedText(tips,
                                 System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang),
                                 System.Windows.FlowDirection.LeftToRight,
                                 new Typeface("Arial"),
                                 18, Brushes.Black);
-            return ft;
         }
         /* private method */
         private double longFunction(double Ir, double Tr, double i)
