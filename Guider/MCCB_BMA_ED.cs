@@ -129,10 +129,10 @@ namespace Guider
             string op = clicked.Content.ToString();  //+ or -
             // Button names look like "Ir_Add", so the part before '_' picks the matching "boxIr"
             // text box.
-            string parastr = "box" + clicked.Name.Split('_')[0];
-            TextBox box = p.grid.FindName(parastr) as TextBox;
-            String temp;
-            switch(parastr)
+            string textBoxName = "box" + clicked.Name.Split('_')[0];
+            TextBox box = p.grid.FindName(textBoxName) as TextBox;
+            String setting;
+            switch(textBoxName)
             {
                 case "boxIr":
                     // GetNext steps through the allowed values of the array for the given "+" or
@@ -152,13 +152,13 @@ namespace Guider
                 case "boxTsd":
                     // OFF is mapped to -1 so it can be looked up in TsdArray, and -1 is mapped
                     // back to OFF afterwards.
-                    temp = box.Text == "OFF" ? "-1" : box.Text;
-                    temp =  Tools.GetNext(Double.Parse(temp), TsdArray, op) + "";
-                    box.Text = (temp == "-1") ? "OFF" : temp;
+                    setting = box.Text == "OFF" ? "-1" : box.Text;
+                    setting =  Tools.GetNext(Double.Parse(setting), TsdArray, op) + "";
+                    box.Text = (setting == "-1") ? "OFF" : setting;
                     // With Tsd OFF there is no short-time band, so the Isd and I2t controls are
                     // disabled; the I2t buttons also stay locked while Tr is 5 or 10.
-                    p.boxIsd.IsEnabled = p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.boxI2t.IsEnabled = (temp== "-1") ? false : true;
-                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (temp == "-1" || p.boxTr.Text == "10" || p.boxTr.Text == "5") ? false : true;
+                    p.boxIsd.IsEnabled = p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.boxI2t.IsEnabled = (setting== "-1") ? false : true;
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = (setting == "-1" || p.boxTr.Text == "10" || p.boxTr.Text == "5") ? false : true;
                     goto default;
                 case "boxI2t":
                     // I2t is stepped as 0/1 through I2tArray and then shown again as ON/OFF.
@@ -183,10 +183,10 @@ namespace Guider
                     }
                     goto default;
                 case "boxIi":
-                    temp = box.Text == "OFF" ? "-1" : box.Text;
-                    temp = Tools.GetNext(Double.Parse(temp), IiArray, op)+"";
-                    p.boxIi.IsEnabled = (temp == "-1") ? false : true;
-                    box.Text = (temp == "-1") ? "OFF" : temp; ;
+                    setting = box.Text == "OFF" ? "-1" : box.Text;
+                    setting = Tools.GetNext(Double.Parse(setting), IiArray, op)+"";
+                    p.boxIi.IsEnabled = (setting == "-1") ? false : true;
+                    box.Text = (setting == "-1") ? "OFF" : setting; ;
                     goto default;
                 // Every case ends here. The values are re-read from the boxes so the curve shows
                 // what the panel shows.
@@ -246,51 +246,51 @@ namespace Guider
 
             Ir = Double.Parse(node["Ir"]["value"].InnerText);
             // The allowed steps are stored as one '*'-separated list, for example "0.4*0.5*0.6".
-            string[] temp = node["Ir"]["array"].InnerText.Split('*');
-            IrArray = new double[temp.Length];
-            for (int i = 0; i < temp.Length; i++)
+            string[] steps = node["Ir"]["array"].InnerText.Split('*');
+            IrArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)
             {
-                IrArray[i] = Double.Parse(temp[i]);
+                IrArray[i] = Double.Parse(steps[i]);
             }
 
             Tr = Double.Parse(node["Tr"]["value"].InnerText);
-            temp = node["Tr"]["array"].InnerText.Split('*');
-            TrArray = new double[temp.Length];
-            for (int i = 0; i < temp.Length; i++)
+            steps = node["Tr"]["array"].InnerText.Split('*');
+            TrArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)
             {
-                TrArray[i] = Double.Parse(temp[i]);
+                TrArray[i] = Double.Parse(steps[i]);
             }
 
             Isd = Double.Parse(node["Isd"]["value"].InnerText);
-            temp = node["Isd"]["array"].InnerText.Split('*');
-            IsdArray = new double[temp.Length];
-            for (int i = 0; i < temp.Length; i++)
+            steps = node["Isd"]["array"].InnerText.Split('*');
+            IsdArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)
             {
-                IsdArray[i] = Double.Parse(temp[i]);
+                IsdArray[i] = Double.Parse(steps[i]);
             }
 
             Tsd = Double.Parse(node["Tsd"]["value"].InnerText);
-            temp = node["Tsd"]["array"].InnerText.Split('*');
-            TsdArray = new double[temp.Length];
-            for (int i = 0; i < temp.Length; i++)
+            steps = node["Tsd"]["array"].InnerText.Split('*');
+            TsdArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)
             {
-                TsdArray[i] = Double.Parse(temp[i]);
+                TsdArray[i] = Double.Parse(steps[i]);
             }
 
             I2t = Double.Parse(node["I2t"]["value"].InnerText);
-            temp = node["I2t"]["array"].InnerText.Split('*');
-            I2tArray = new double[temp.Length];
-            for (int i = 0; i < temp.Length; i++)
+            steps = node["I2t"]["array"].InnerText.Split('*');
+            I2tArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)
             {
-                I2tArray[i] = Double.Parse(temp[i]);
+                I2tArray[i] = Double.Parse(steps[i]);
             }
 
             Ii = Double.Parse(node["Ii"]["value"].InnerText);
-            temp = node["Ii"]["array"].InnerText.Split('*');
-            IiArray = new double[temp.Length];
-            for (int i = 0; i < temp.Length; i++)
+            steps = node["Ii"]["array"].InnerText.Split('*');
+            IiArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)
             {
-                IiArray[i] = Double.Parse(temp[i]);
+                IiArray[i] = Double.Parse(steps[i]);
             }
         }
         //change the personality of the curve when it's been selected
@@ -312,21 +312,21 @@ namespace Guider
         public void initCurve()
         {
             PointCollection curve = new PointCollection();
-            Point curveRange1 = new Point();
-            Point curveRange2 = new Point();
+            Point connectionStart = new Point();
+            Point connectionEnd = new Point();
             // The order matters: Isd is scaled by Ir after Ir is already in amperes. For example,
             // In=100, Ir=0.8 and Isd=5 give Ir=80 A and Isd=400 A.
             Ir = Ir * In;
             Isd = Isd * Ir;
             Ii = Ii * In;
-            PointCollection longInverse = new PointCollection();
-            PointCollection longFixed = new PointCollection();
+            PointCollection lowerEdge = new PointCollection();
+            PointCollection upperEdge = new PointCollection();
             PointCollection longRange1 = new PointCollection();
             PointCollection longRange2 = new PointCollection();
             // Sets the step size for about 500 log-spaced samples from Ir up to the 100000 A edge
             // of the chart.
-            double temp = Math.Log10(100000 / Ir) / 500;
-            double dx = Tools.getDelta(temp, Ir);
+            double logStep = Math.Log10(100000 / Ir) / 500;
+            double dx = Tools.getDelta(logStep, Ir);
 
             // The long-time band runs from 1.05*Ir (lower edge) to 1.3*Ir (upper edge). Times are
             // capped at 7200 s.
@@ -335,21 +335,21 @@ namespace Guider
 
             // The Tr tolerance is applied as 0.8*Tr on the lower edge and 1.2*Tr on the upper
             // edge. The current is shifted by 1.1 or 0.9.
-            double VALUE = longFunction(Ir, 1.2 * Tr, 0.9 * 1.3 * Ir);
-            VALUE = VALUE > 7200 ? 7200 : VALUE;
-            longRange2.Add(new Point(1.3 * Ir, VALUE));
+            double time = longFunction(Ir, 1.2 * Tr, 0.9 * 1.3 * Ir);
+            time = time > 7200 ? 7200 : time;
+            longRange2.Add(new Point(1.3 * Ir, time));
             for (double i = 1.05 * Ir; i < 100000; i += dx)
             {
-                dx = Tools.getDelta(temp, i);
-                VALUE =longFunction(Ir, 0.8 * Tr, 1.1 * i);
-                VALUE = VALUE > 7200 ? 7200 : VALUE;
-                longRange1.Add(new Point(i, VALUE));
+                dx = Tools.getDelta(logStep, i);
+                time =longFunction(Ir, 0.8 * Tr, 1.1 * i);
+                time = time > 7200 ? 7200 : time;
+                longRange1.Add(new Point(i, time));
 
                 if (i > 1.3 * Ir)
                 {
-                    VALUE = longFunction(Ir, 1.2 * Tr, 0.9 * i);
-                    VALUE = VALUE > 7200 ? 7200 : VALUE;
-                    longRange2.Add(new Point(i, VALUE));
+                    time = longFunction(Ir, 1.2 * Tr, 0.9 * i);
+                    time = time > 7200 ? 7200 : time;
+                    longRange2.Add(new Point(i, time));
 
                 }
             }
@@ -365,20 +365,20 @@ namespace Guider
                 {
                     // With I2t ON, the short-time part slopes as constant I²t up to 8.5*Ir or
                     // 11.5*Ir, and then becomes flat.
-                    temp = Math.Log10(11.5 * Ir / Isd) / 200;
-                    dx = Tools.getDelta(temp, Isd);
+                    logStep = Math.Log10(11.5 * Ir / Isd) / 200;
+                    dx = Tools.getDelta(logStep, Isd);
                     for (double i = 0.85 * Isd; i < 11.5 * Ir; i += dx)
                     {
-                        dx = Tools.getDelta(temp, i);
-                        VALUE = shortFunction(Ir, 0.8 * Tsd, 1.15 * i);
+                        dx = Tools.getDelta(logStep, i);
+                        time = shortFunction(Ir, 0.8 * Tsd, 1.15 * i);
                         if (i < 8.5 * Ir)
                         {
-                            shortRange1.Add(new Point(i, VALUE));
+                            shortRange1.Add(new Point(i, time));
                         }
                         if (i > 1.15 * Isd)
                         {
-                            VALUE = shortFunction(Ir, 1.2 * Tsd, 0.85 * i);
-                            shortRange2.Add(new Point(i, VALUE));
+                            time = shortFunction(Ir, 1.2 * Tsd, 0.85 * i);
+                            shortRange2.Add(new Point(i, time));
                         }
                     }
                 }
@@ -401,21 +401,21 @@ namespace Guider
             // Ii is already in amperes here, so OFF (-1) shows up as -In.
             if (Ii != -In)
             {
-                double ii22345;
+                double upperIi;
                 // The upper instantaneous edge is capped at the 100000 A chart edge.
                 if (1.15 * Ii > 100000)
                 {
-                    ii22345 = 100000;
+                    upperIi = 100000;
                 }
                 else
                 {
-                    ii22345 = 1.15 * Ii;
+                    upperIi = 1.15 * Ii;
                 }    
                 instantRange1.Add(new Point(0.85 * Ii, 7200));
-                instantRange2.Add(new Point(ii22345, 7200));
+                instantRange2.Add(new Point(upperIi, 7200));
 
                 instantRange1.Add(new Point(0.85 * Ii, 0.05));
-                instantRange2.Add(new Point(ii22345, 0.1));
+                instantRange2.Add(new Point(upperIi, 0.1));
                
                 instantRange1.Add(new Point(100000, 0.05));
                 instantRange2.Add(new Point(100000, 0.1));
@@ -462,7 +462,7 @@ namespace Guider
                 {
                     continue;
                 }
-                longInverse.Add(p);
+                lowerEdge.Add(p);
             }
             foreach (Point p in Range2)
             {
@@ -470,33 +470,33 @@ namespace Guider
                 {
                     continue;
                 }
-                longFixed.Add(p);
+                upperEdge.Add(p);
             }
             foreach (Point p in instantRange1)
             {
-                double t = (longInverse.Count != 0 && longInverse[longInverse.Count - 1].Y < p.Y) ? longInverse[longInverse.Count - 1].Y : p.Y;
-                longInverse.Add(new Point(p.X,t));
+                double t = (lowerEdge.Count != 0 && lowerEdge[lowerEdge.Count - 1].Y < p.Y) ? lowerEdge[lowerEdge.Count - 1].Y : p.Y;
+                lowerEdge.Add(new Point(p.X,t));
             }
             foreach (Point p in instantRange2)
             {
-                double t = (longFixed.Count!=0 && longFixed[longFixed.Count - 1].Y < p.Y) ? longFixed[longFixed.Count - 1].Y : p.Y;
-                longFixed.Add(new Point(p.X,t));
+                double t = (upperEdge.Count!=0 && upperEdge[upperEdge.Count - 1].Y < p.Y) ? upperEdge[upperEdge.Count - 1].Y : p.Y;
+                upperEdge.Add(new Point(p.X,t));
             }
             // The upper edge is added in reverse, so the lower and upper edges form one closed
             // outline.
-            for(int i=longFixed.Count-1; i>=0;i--)
+            for(int i=upperEdge.Count-1; i>=0;i--)
             {
-                longInverse.Add(longFixed[i]);
+                lowerEdge.Add(upperEdge[i]);
             }
             // The chart spans 5 decades of current and 6 of time. The +2 puts 0.01 s at the
             // bottom, so 10^4 s is the top.
             double[] zoom = new double[] { 50, canvas.Height-20, (canvas.Width - 50) / 5, (canvas.Height-20) / 6 };
-            for(int i=0; i<longInverse.Count; i++)
+            for(int i=0; i<lowerEdge.Count; i++)
             {
-                Point p = longInverse[i];
+                Point p = lowerEdge[i];
                 double x = Math.Log10(p.X) * zoom[2] + zoom[0];
                 double y = zoom[1] - (Math.Log10(p.Y) + 2) * zoom[3];
-                longInverse[i] = new Point(x, y);
+                lowerEdge[i] = new Point(x, y);
             }
             // Changes back to multiples in reverse order, so the fields and the panel keep the
             // same units.
@@ -505,9 +505,9 @@ namespace Guider
             Ii /= In;
             // The label line starts at a random point between outline points 10 and 29 and is
             // offset by a random amount. The outline needs at least 30 points.
-            curveRange1 = longInverse[rand.Next(10, 30)];
-            curveRange2 = new Point(curveRange1.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1), curveRange1.Y+rand.Next(10,80));
-            curve = longInverse;
+            connectionStart = lowerEdge[rand.Next(10, 30)];
+            connectionEnd = new Point(connectionStart.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1), connectionStart.Y+rand.Next(10,80));
+            curve = lowerEdge;
             PolyLineSegment segment = new PolyLineSegment(curve, true);
             PathGeometry geometry = new PathGeometry();
             PathFigure figure = new PathFigure();
@@ -515,10 +515,10 @@ namespace Guider
             figure.Segments.Add(segment);
             geometry.Figures.Add(figure);
             data.MainCurve.Data = geometry;
-            data.ConnectionLine.X1 = curveRange1.X;
-            data.ConnectionLine.Y1 = curveRange1.Y;
-            data.ConnectionLine.X2 = curveRange2.X;
-            data.ConnectionLine.Y2 = curveRange2.Y;
+            data.ConnectionLine.X1 = connectionStart.X;
+            data.ConnectionLine.Y1 = connectionStart.Y;
+            data.ConnectionLine.X2 = connectionEnd.X;
+            data.ConnectionLine.Y2 = connectionEnd.Y;
         }
 
         /// <summary>
@@ -544,20 +544,20 @@ namespace Guider
 
         public void Set(IMeta meta)
         {
-            MCCB_BMA_EDMeta c = (MCCB_BMA_EDMeta)meta;
-            p.boxIn.Text = c.In;
-            p.boxIr.Text = c.Ir;
-            p.boxTr.Text = c.Tr;
-            p.boxIsd.Text = c.Isd;
-            p.boxTsd.Text = c.Tsd;
-            p.boxI2t.Text = c.I2t;
-            p.boxIi.Text = c.Ii;
-            data.CurrentStatus = c.CurrentStatus;
+            MCCB_BMA_EDMeta thisMeta = (MCCB_BMA_EDMeta)meta;
+            p.boxIn.Text = thisMeta.In;
+            p.boxIr.Text = thisMeta.Ir;
+            p.boxTr.Text = thisMeta.Tr;
+            p.boxIsd.Text = thisMeta.Isd;
+            p.boxTsd.Text = thisMeta.Tsd;
+            p.boxI2t.Text = thisMeta.I2t;
+            p.boxIi.Text = thisMeta.Ii;
+            data.CurrentStatus = thisMeta.CurrentStatus;
             // The boxes are set first, because initParasFromControls reads the values back from
             // them.
             initParasFromControls();
             initCurve();
-            if (c.CurrentStatus == DataFormat.Status.Selected)
+            if (thisMeta.CurrentStatus == DataFormat.Status.Selected)
             {
                 BeSelected();
             }
@@ -570,13 +570,12 @@ namespace Guider
             string text = String.Format("{0,-18}: In={1}A, Ir={2}In, Tr={3}s, Isd={4}Ir, Tsd={5}s, I2t={6}, Ii={7}In",
                 alias, In, Ir, Tr, Isd, Tsd, (I2t == 1) ? "ON" : "OFF", Ii);
 
-            FormattedText formatted = new FormattedText(text,
+            return new FormattedText(text,
             System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang),
             System.Windows.FlowDirection.LeftToRight,
             new Typeface("Arial"),
             18,
             Brushes.Black);
-            return formatted;
         }
 
         #endregion 

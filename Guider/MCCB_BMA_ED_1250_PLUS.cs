@@ -213,30 +213,30 @@ namespace Guider
             // name before '_' (e.g. "Ir" from "Ir_Add") picks the box "boxIr".
             string flag = btn.Content.ToString();
             string textBoxName = "box" + btn.Name.Split('_')[0];
-            TextBox result = p.grid.FindName(textBoxName) as TextBox;
+            TextBox box = p.grid.FindName(textBoxName) as TextBox;
             switch (textBoxName)
             {
                 case "boxIr":
-                    result.Text = Tools.GetNext(double.Parse(result.Text), IrArray, flag).ToString();
+                    box.Text = Tools.GetNext(double.Parse(box.Text), IrArray, flag).ToString();
                     break;
                 case "boxTr":
-                    result.Text = Tools.GetNext(double.Parse(result.Text), TrArray, flag).ToString();
+                    box.Text = Tools.GetNext(double.Parse(box.Text), TrArray, flag).ToString();
                     // When Tr steps to 10 or 5, I2t is forced OFF and its buttons are disabled; as
                     // when I2t is stepped OFF, Tsd 0 comes back. Other Tr values unlock the
                     // buttons unless Tsd is OFF.
-                    if ((result.Text == "10" || result.Text == "5") && p.boxI2t.Text == "ON")
+                    if ((box.Text == "10" || box.Text == "5") && p.boxI2t.Text == "ON")
                         TsdArray = new double[] { 0, 0.1, 0.2, 0.3, 0.4, -1 };
-                    p.boxI2t.Text = (result.Text == "10" || result.Text == "5" ? "OFF" : p.boxI2t.Text);
-                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = !(result.Text == "10" || result.Text == "5" || p.boxTsd.Text == "OFF");
+                    p.boxI2t.Text = (box.Text == "10" || box.Text == "5" ? "OFF" : p.boxI2t.Text);
+                    p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = !(box.Text == "10" || box.Text == "5" || p.boxTsd.Text == "OFF");
                     break;
                 case "boxIsd":
-                    result.Text = Tools.GetNext(double.Parse(result.Text), IsdArray, flag).ToString();
+                    box.Text = Tools.GetNext(double.Parse(box.Text), IsdArray, flag).ToString();
                     break;
                 case "boxTsd":
                     // OFF is turned into -1 so it can be looked up in TsdArray, whose values
                     // include -1.
-                    string next = Tools.GetNext(double.Parse(result.Text == "OFF" ? "-1" : result.Text), TsdArray, flag).ToString();
-                    result.Text = next == "-1" ? "OFF" : next;
+                    string next = Tools.GetNext(double.Parse(box.Text == "OFF" ? "-1" : box.Text), TsdArray, flag).ToString();
+                    box.Text = next == "-1" ? "OFF" : next;
                     // With Tsd OFF, the Isd and I2t buttons are disabled along with boxIsd, since
                     // initCurve draws no short-time part when Tsd is -1. The I2t buttons also stay
                     // locked while Tr is 10 or 5.
@@ -246,10 +246,10 @@ namespace Guider
                     break;
                 case "boxI2t":                                                                                                                 //无法选为10，5A
                     // I2t has two states, mapped as ON = 1 and OFF = 0 for the step lookup.
-                    p.boxI2t.Text = Tools.GetNext(double.Parse(result.Text == "ON" ? "1" : "0"), I2tArray, flag).ToString() == "1" ? "ON" : "OFF";
+                    p.boxI2t.Text = Tools.GetNext(double.Parse(box.Text == "ON" ? "1" : "0"), I2tArray, flag).ToString() == "1" ? "ON" : "OFF";
                     // With I2t ON, Tsd 0 is dropped from the choices and a current 0 moves up to
                     // 0.1.
-                    if (result.Text == "ON")
+                    if (box.Text == "ON")
                     {
                         TsdArray = new double[] { 0.1, 0.2, 0.3, 0.4, -1 };
                         if (p.boxTsd.Text == "0")
@@ -261,9 +261,9 @@ namespace Guider
                     }
                     break;
                 case "boxIi":
-                    string next2 = Tools.GetNext(double.Parse(result.Text == "OFF" ? "-1" : result.Text), IiArray, flag).ToString();
-                    p.boxIi.IsEnabled = (next2 == "-1" ? false : true);
-                    result.Text = next2 == "-1" ? "OFF" : next2;
+                    string nextIi = Tools.GetNext(double.Parse(box.Text == "OFF" ? "-1" : box.Text), IiArray, flag).ToString();
+                    p.boxIi.IsEnabled = (nextIi == "-1" ? false : true);
+                    box.Text = nextIi == "-1" ? "OFF" : nextIi;
                     break;
             }
             // The fields are re-read from all boxes before redrawing, so the boxes are the only
@@ -286,35 +286,35 @@ namespace Guider
             XmlNode node = xmlNode.SelectSingleNode("//class5[name='" + name + "']");
             In = double.Parse(node["In"]["value"].InnerText);
             Ir = double.Parse(node["Ir"]["value"].InnerText);
-            string[] arr = node["Ir"]["array"].InnerText.Split('*');
-            IrArray = new double[arr.Length];
-            for (int i = 0; i < arr.Length; i++)                    //初始化Ir数组
-                IrArray[i] = double.Parse(arr[i]);
+            string[] steps = node["Ir"]["array"].InnerText.Split('*');
+            IrArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)                    //初始化Ir数组
+                IrArray[i] = double.Parse(steps[i]);
             Tr = double.Parse(node["Tr"]["value"].InnerText);
-            arr = node["Tr"]["array"].InnerText.Split('*');
-            TrArray = new double[arr.Length];
-            for (int i = 0; i < arr.Length; i++)                    //初始化Tr数组
-                TrArray[i] = double.Parse(arr[i]);
+            steps = node["Tr"]["array"].InnerText.Split('*');
+            TrArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)                    //初始化Tr数组
+                TrArray[i] = double.Parse(steps[i]);
             Isd = double.Parse(node["Isd"]["value"].InnerText);
-            arr = node["Isd"]["array"].InnerText.Split('*');
-            IsdArray = new double[arr.Length];
-            for (int i = 0; i < arr.Length; i++)                    //初始化Isd数组
-                IsdArray[i] = double.Parse(arr[i]);
+            steps = node["Isd"]["array"].InnerText.Split('*');
+            IsdArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)                    //初始化Isd数组
+                IsdArray[i] = double.Parse(steps[i]);
             Tsd = double.Parse(node["Tsd"]["value"].InnerText);
-            arr = node["Tsd"]["array"].InnerText.Split('*');
-            TsdArray = new double[arr.Length];
-            for (int i = 0; i < arr.Length; i++)                    //初始化Tsd数组
-                TsdArray[i] = double.Parse(arr[i]);
+            steps = node["Tsd"]["array"].InnerText.Split('*');
+            TsdArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)                    //初始化Tsd数组
+                TsdArray[i] = double.Parse(steps[i]);
             I2t = double.Parse(node["I2t"]["value"].InnerText);
-            arr = node["I2t"]["array"].InnerText.Split('*');
-            I2tArray = new double[arr.Length];
-            for (int i = 0; i < arr.Length; i++)                    //初始化I2t数组
-                I2tArray[i] = double.Parse(arr[i]);
+            steps = node["I2t"]["array"].InnerText.Split('*');
+            I2tArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)                    //初始化I2t数组
+                I2tArray[i] = double.Parse(steps[i]);
             Ii = double.Parse(node["Ii"]["value"].InnerText);
-            arr = node["Ii"]["array"].InnerText.Split('*');
-            IiArray = new double[arr.Length];
-            for (int i = 0; i < arr.Length; i++)                    //初始化Ii数组
-                IiArray[i] = double.Parse(arr[i]);
+            steps = node["Ii"]["array"].InnerText.Split('*');
+            IiArray = new double[steps.Length];
+            for (int i = 0; i < steps.Length; i++)                    //初始化Ii数组
+                IiArray[i] = double.Parse(steps[i]);
         }
 
 
@@ -343,44 +343,44 @@ namespace Guider
             // Splits the log span from Ir to 1e5 A into about 500 steps; Tools.getDelta turns that
             // into an amp increment at the current point.
             double delta = (Math.Log10(100000 / Ir) ) / 500;                                           // 1e5 100000
-            double dec = Tools.getDelta(delta, Ir);
+            double dx = Tools.getDelta(delta, Ir);
             temp_longPoints.Add(new Point(1.05 * Ir, 7200));
             rise_longPoints.Add(new Point(1.3 * Ir, 7200));
             // The upper long-time edge starts at 1.3*Ir, with a vertical drop from the 7200 s cap.
             double y1 = longFunction(1.15 * Ir, 1.2 * Tr, 1.3 * Ir);
             y1 = y1 > 7200 ? 7200 : y1;
             rise_longPoints.Add(new Point(1.3 * Ir, y1));
-            for (double i = 1.05 * Ir; i < 100000; i += dec)
+            for (double i = 1.05 * Ir; i < 100000; i += dx)
             {
-                dec = Tools.getDelta(delta, i);
+                dx = Tools.getDelta(delta, i);
                 // The lower edge uses 0.85*Ir and 0.8*Tr and the upper edge uses 1.15*Ir and
                 // 1.2*Tr. Times are capped at 7200 s, the top of the chart.
-                double x1 = longFunction(0.85 * Ir, 0.8 * Tr, i);
-                x1 = x1 > 7200 ? 7200 : x1;
-                temp_longPoints.Add(new Point(i, x1));
+                double lowerTime = longFunction(0.85 * Ir, 0.8 * Tr, i);
+                lowerTime = lowerTime > 7200 ? 7200 : lowerTime;
+                temp_longPoints.Add(new Point(i, lowerTime));
                 if (i > 1.3 * Ir)
                 {
-                    double x2 = longFunction(1.15 * Ir, 1.2 * Tr, i);
-                    x2 = x2 > 7200 ? 7200 : x2;
-                    rise_longPoints.Add(new Point(i, x2));
+                    double upperTime = longFunction(1.15 * Ir, 1.2 * Tr, i);
+                    upperTime = upperTime > 7200 ? 7200 : upperTime;
+                    rise_longPoints.Add(new Point(i, upperTime));
                 }
             }
 
             // Fixed short-time bands: Tsd 0 gives 0.05 to 0.1 s, and otherwise the band is 0.8*Tsd
             // to 1.2*Tsd.
-            double yt = Tsd == 0 ? 0.05 : 0.8 * Tsd;
-            double inct = Tsd == 0 ? 0.1 : 1.2 * Tsd;
+            double t1 = Tsd == 0 ? 0.05 : 0.8 * Tsd;
+            double t2 = Tsd == 0 ? 0.1 : 1.2 * Tsd;
             if (Tsd != -1)
             {
                 if (I2t == 1)
                 {
                     delta = (Math.Log10(11.5 * Ir / Isd)) / 200;
-                    dec = Tools.getDelta(delta, Isd);
+                    dx = Tools.getDelta(delta, Isd);
                     // With I2t ON the short-time part slopes as an inverse square of current up to
                     // 8.5*Ir (lower) and 11.5*Ir (upper), then goes flat.
-                    for (double i = 0.85 * Isd; i < 11.5 * Ir; i += dec)
+                    for (double i = 0.85 * Isd; i < 11.5 * Ir; i += dx)
                     {
-                        dec = Tools.getDelta(delta, i);
+                        dx = Tools.getDelta(delta, i);
                         double yia = shortFunction(0.85 * Ir, 0.8 * Tsd, i);
                         if (i < 8.5 * Ir)
                             temp_shortPoints.Add(new Point(i, yia));
@@ -394,17 +394,17 @@ namespace Guider
                 }
                 else
                 {
-                    temp_shortPoints.Add(new Point(0.85 * Isd, yt));
-                    rise_shortPoints.Add(new Point(1.15 * Isd, inct));
+                    temp_shortPoints.Add(new Point(0.85 * Isd, t1));
+                    rise_shortPoints.Add(new Point(1.15 * Isd, t2));
                 }
-                temp_shortPoints.Add(new Point(8.5 * Ir, yt));
-                rise_shortPoints.Add(new Point(11.5 * Ir, inct));
-                temp_shortPoints.Add(new Point(100000, yt));
-                rise_shortPoints.Add(new Point(100000, inct));
+                temp_shortPoints.Add(new Point(8.5 * Ir, t1));
+                rise_shortPoints.Add(new Point(11.5 * Ir, t2));
+                temp_shortPoints.Add(new Point(100000, t1));
+                rise_shortPoints.Add(new Point(100000, t2));
             }
 
             PointCollection temp_instantP = new PointCollection();
-            PointCollection temp_rise_instanceP = new PointCollection();
+            PointCollection temp_rise_instantP = new PointCollection();
             double y2, y3, y4, y5;
             // Ii holds In times -1 when OFF, because of the scaling above, so this tests for OFF.
             if (Ii != -In)
@@ -412,11 +412,11 @@ namespace Guider
                 // The upper instantaneous edge is clamped to the 1e5 A right border of the chart.
                 y2 = 1.15 * Ii > 100000 ? 100000 : 1.15 * Ii;
                 temp_instantP.Add(new Point(0.85 * Ii, 7200));
-                temp_rise_instanceP.Add(new Point(y2, 7200));
+                temp_rise_instantP.Add(new Point(y2, 7200));
                 temp_instantP.Add(new Point(0.85 * Ii, 0.05));
-                temp_rise_instanceP.Add(new Point(y2, 0.1));
+                temp_rise_instantP.Add(new Point(y2, 0.1));
                 temp_instantP.Add(new Point(100000, 0.05));
-                temp_rise_instanceP.Add(new Point(100000, 0.1));
+                temp_rise_instantP.Add(new Point(100000, 0.1));
             }
 
             #region Temp1
@@ -462,8 +462,8 @@ namespace Guider
             }
             foreach (var p in temp1_rise_longPoints)
             {
-                if (temp_rise_instanceP.Count != 0
-                    && !(p.X < temp_rise_instanceP[1].X && p.Y >= temp_rise_instanceP[1].Y))
+                if (temp_rise_instantP.Count != 0
+                    && !(p.X < temp_rise_instantP[1].X && p.Y >= temp_rise_instantP[1].Y))
                     continue;
                 temp2_rise_longPoints.Add(p);
             }
@@ -474,7 +474,7 @@ namespace Guider
                 else y4 = item.Y;
                 temp2_longPoints.Add(new Point(item.X, y4));
             }
-            foreach (var item in temp_rise_instanceP)
+            foreach (var item in temp_rise_instantP)
             {
                 if (temp2_rise_longPoints.Count != 0 && temp2_rise_longPoints[temp2_rise_longPoints.Count - 1].Y < item.Y)
                     y5 = temp2_rise_longPoints[temp2_rise_longPoints.Count - 1].Y;
@@ -495,11 +495,11 @@ namespace Guider
             // Log-log mapping: x spans 5 decades starting at a 50 px margin; y spans 6 decades
             // from 0.01 s (log -2) up from a 20 px bottom margin. Example: 1000 A maps to x =
             // 3*(W-50)/5 + 50.
-            double[] arg = {50, canvas.Height - 20, (canvas.Width - 50) / 5, (canvas.Height - 20) / 6};
+            double[] zoom = {50, canvas.Height - 20, (canvas.Width - 50) / 5, (canvas.Height - 20) / 6};
             for (int i = 0; i < longPoints.Count; i++)
             {
-                double x = Math.Log10(longPoints[i].X) * arg[2] + arg[0];
-                double y = arg[1] - (Math.Log10(longPoints[i].Y) + 2) * arg[3];
+                double x = Math.Log10(longPoints[i].X) * zoom[2] + zoom[0];
+                double y = zoom[1] - (Math.Log10(longPoints[i].Y) + 2) * zoom[3];
                 longPoints[i] = new Point(x, y);
             }
 
@@ -583,14 +583,13 @@ namespace Guider
             // restores them.
             string text = string.Format("{0,-18}: In={1}A, Ir={2}In, Tr={3}s, Isd={4}Ir, Tsd={5}s, I2t={6}, Ii={7}In", alias,
                 In, Ir, Tr, Isd, Tsd, I2t == 1 ? "ON" : "OFF", Ii);
-            FormattedText formattedParasItem = new FormattedText(
+            return new FormattedText(
                 text,
                 System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang),
                 FlowDirection.LeftToRight,
                 new Typeface("Arial"),
                 18,
                 Brushes.Black);
-            return formattedParasItem;
         }
         /// <summary>
         /// 36*Ir^2*Tr/i^2

@@ -165,9 +165,8 @@ namespace Guider
                     // "OFF" maps back to -1 so the step arrays can hold -1 as their off position.
                     string next = Tools.GetNext(double.Parse(tb.Text == "OFF" ? "-1" : tb.Text), TsdArray, op).ToString();
                     tb.Text = next == "-1" ? "OFF" : next;
-                    bool setVisible = next != "-1";
                     // With Tsd off there is no short-delay band, so the Isd controls are disabled.
-                    p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.boxIsd.IsEnabled = setVisible;
+                    p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled = p.boxIsd.IsEnabled = next != "-1";
                     break;
                 case "boxIi":
                     tb.Text = Tools.GetNext(double.Parse(tb.Text == "OFF" ? "-1" : tb.Text), IiArray, op).ToString();
@@ -290,53 +289,53 @@ namespace Guider
         /// </summary>
         public void initCurve()
         {
-            PointCollection points1 = new PointCollection();
+            PointCollection lowerEdge = new PointCollection();
             Point textBinding = new Point();
             Point textShown = new Point();
             //单位换算
             Ir *= In; Isd *= Ir; Ii *= In;
-            PointCollection IsdTsdCollection = new PointCollection();
-            PointCollection IiCollection = new PointCollection();
-            PointCollection NonOutCollection = new PointCollection();
+            PointCollection upperEdge = new PointCollection();
+            PointCollection longRange1 = new PointCollection();
+            PointCollection longRange2 = new PointCollection();
           
             // Step growth spread over about 500 steps of the log range from Ir up to the 100000 A
             // chart edge.
             double deltaRate = Math.Log10(100000 / Ir) / 500;
-            double deltaTemp = Tools.getDelta(deltaRate, Ir);
+            double dx = Tools.getDelta(deltaRate, Ir);
             // Lower band (trip) starts at 1.05·Ir and upper band (no trip before) at 1.2·Ir, both
             // at the 7200 s ceiling.
-            IiCollection.Add(new Point(1.05 * Ir, 7200));
-            NonOutCollection.Add(new Point(1.2 * Ir, 7200));
-            double minTR = TrRealArray[(int)Tr/10];
-            for (double hold = 1.05 * Ir; hold < 100000; hold += deltaTemp)
+            longRange1.Add(new Point(1.05 * Ir, 7200));
+            longRange2.Add(new Point(1.2 * Ir, 7200));
+            double realTr = TrRealArray[(int)Tr/10];
+            for (double i = 1.05 * Ir; i < 100000; i += dx)
             {
-                deltaTemp = Tools.getDelta(deltaRate, hold);
+                dx = Tools.getDelta(deltaRate, i);
                 // Below 1.15·Ir the breaker does not trip, so time is held at 7200 s. Above it,
                 // the lower band uses 0.8× the real delay and 1.1× current, which gives the faster
                 // edge.
-                double longTime = (hold > Ir * 1.15) ? longFunction(Ir, 0.8 * minTR, 1.1 * hold) : 7200;
+                double longTime = (i > Ir * 1.15) ? longFunction(Ir, 0.8 * realTr, 1.1 * i) : 7200;
                 // While still at the ceiling, the first point slides right instead of stacking
                 // points at 7200 s.
                 if (longTime == 7200)
                 {
-                    IiCollection[0] = new Point(hold, longTime);
+                    longRange1[0] = new Point(i, longTime);
                 }
                 else
                 {
-                    IiCollection.Add(new Point(hold, longTime));
+                    longRange1.Add(new Point(i, longTime));
                 }
-                if (hold > Ir * 1.2)
+                if (i > Ir * 1.2)
                 {
                     // The upper band uses 1.2× the delay and 0.9× current, which gives the slower
                     // edge.
-                    longTime = longFunction(Ir, 1.2 * minTR, 0.9 * hold);
+                    longTime = longFunction(Ir, 1.2 * realTr, 0.9 * i);
                     if (longTime == 7200)
                     {
-                        NonOutCollection[0] = new Point(hold, longTime);
+                        longRange2[0] = new Point(i, longTime);
                     }
                     else
                     {
-                        NonOutCollection.Add(new Point(hold, longTime));
+                        longRange2.Add(new Point(i, longTime));
                     }
                 }
             }
@@ -357,11 +356,11 @@ namespace Guider
             if (Ii != -1 * In)
             {
                 // Capped so the instantaneous step never passes the chart edge.
-                double hold = 1.15 * Ii > 100000 ? 100000 : 1.15 * Ii;
+                double upperIi = 1.15 * Ii > 100000 ? 100000 : 1.15 * Ii;
                 IiTempList.Add(new Point(0.85 * Ii, 7200));
-                IiTempList2.Add(new Point(hold, 7200));
+                IiTempList2.Add(new Point(upperIi, 7200));
                 IiTempList.Add(new Point(0.85 * Ii, 0.05));
-                IiTempList2.Add(new Point(hold, 0.1));
+                IiTempList2.Add(new Point(upperIi, 0.1));
                 IiTempList.Add(new Point(100000, 0.05));
                 IiTempList2.Add(new Point(100000, 0.1));
             }
@@ -369,7 +368,7 @@ namespace Guider
             PointCollection pc2 = new PointCollection();
             #region 补充坐标点
 
-            foreach (Point point in IiCollection)
+            foreach (Point point in longRange1)
             {
                 // Long-delay points past the short-delay pickup are dropped; the plateau replaces
                 // them.
@@ -379,7 +378,7 @@ namespace Guider
                 }
                 pc1.Add(point);
             }
-            foreach (Point point in NonOutCollection)
+            foreach (Point point in longRange2)
             {
                 if (IsdTempList2.Count != 0 && point.X > IsdTempList2[0].X)
                 {
@@ -391,13 +390,13 @@ namespace Guider
             {
                 // The plateau takes the lower of itself and the last long-delay time, so the curve
                 // never climbs.
-                double hold = pc1[pc1.Count - 1].Y < point.Y ? pc1[pc1.Count - 1].Y : point.Y;
-                pc1.Add(new Point(point.X, hold));
+                double t = pc1[pc1.Count - 1].Y < point.Y ? pc1[pc1.Count - 1].Y : point.Y;
+                pc1.Add(new Point(point.X, t));
             }
             foreach (Point point in IsdTempList2)
             {
-                double hold = pc2[pc2.Count - 1].Y < point.Y ? pc2[pc2.Count - 1].Y : point.Y;
-                pc2.Add(new Point(point.X, hold));
+                double t = pc2[pc2.Count - 1].Y < point.Y ? pc2[pc2.Count - 1].Y : point.Y;
+                pc2.Add(new Point(point.X, t));
             }
             foreach (Point point in pc1)
             {
@@ -407,7 +406,7 @@ namespace Guider
                 {
                     continue;
                 }
-                points1.Add(point);
+                lowerEdge.Add(point);
             }
             foreach (Point point in pc2)
             {
@@ -415,45 +414,45 @@ namespace Guider
                 {
                     continue;
                 }
-                IsdTsdCollection.Add(point);
+                upperEdge.Add(point);
             }
             foreach (Point point in IiTempList)
             {
-                double hold = points1.Count != 0 ? (points1[points1.Count - 1].Y < point.Y ? points1[points1.Count - 1].Y : point.Y) : point.Y;
-                points1.Add(new Point(point.X, hold));
+                double t = lowerEdge.Count != 0 ? (lowerEdge[lowerEdge.Count - 1].Y < point.Y ? lowerEdge[lowerEdge.Count - 1].Y : point.Y) : point.Y;
+                lowerEdge.Add(new Point(point.X, t));
             }
             foreach (Point point in IiTempList2)
             {
-                double hold = IsdTsdCollection.Count != 0 ? (IsdTsdCollection[IsdTsdCollection.Count - 1].Y < point.Y ? IsdTsdCollection[IsdTsdCollection.Count - 1].Y : point.Y) : point.Y;
-                IsdTsdCollection.Add(new Point(point.X, hold));
+                double t = upperEdge.Count != 0 ? (upperEdge[upperEdge.Count - 1].Y < point.Y ? upperEdge[upperEdge.Count - 1].Y : point.Y) : point.Y;
+                upperEdge.Add(new Point(point.X, t));
             }
             // Adds the upper band in reverse so both bands form one closed outline.
-            for (int n = IsdTsdCollection.Count - 1; n >= 0; n--)
+            for (int n = upperEdge.Count - 1; n >= 0; n--)
             {
-                points1.Add(IsdTsdCollection[n]);
+                lowerEdge.Add(upperEdge[n]);
             }
             #endregion
 
             // Log-log mapping: 5 decades of current across the width and 6 decades of time (0.01 s
             // to 10000 s, from the +2 offset) over the height, with a 50 px left and 20 px bottom
             // margin.
-            double[] t = new double[4] { 50, (canvas.Height - 20), (canvas.Width - 50) / 5, (canvas.Height - 20) / 6 };
+            double[] zoom = new double[4] { 50, (canvas.Height - 20), (canvas.Width - 50) / 5, (canvas.Height - 20) / 6 };
 
-            for (int i = 0; i < points1.Count; i++)
+            for (int i = 0; i < lowerEdge.Count; i++)
             {
-                textBinding = points1[i];
-                double canvasXPoint = Math.Log10(textBinding.X) * t[2] + t[0];
-                double canvasYPoint = t[1] - (Math.Log10(textBinding.Y) + 2) * t[3];
-                points1[i] = new Point(canvasXPoint, canvasYPoint);
+                textBinding = lowerEdge[i];
+                double canvasXPoint = Math.Log10(textBinding.X) * zoom[2] + zoom[0];
+                double canvasYPoint = zoom[1] - (Math.Log10(textBinding.Y) + 2) * zoom[3];
+                lowerEdge[i] = new Point(canvasXPoint, canvasYPoint);
             }
             Isd /= Ir; Ir /= In; Ii /= In;
 
             // The label anchors on a random curve point between index 10 and 29, so the outline
             // needs at least 30 points.
-            textBinding = points1[rand.Next(10, 30)];
+            textBinding = lowerEdge[rand.Next(10, 30)];
             textShown = new Point(textBinding.X + rand.Next(30, 100) * (rand.Next() % 2 == 0 ? 1 : -1),
                 textBinding.Y + rand.Next(10, 80));
-            PointCollection _points = points1;
+            PointCollection _points = lowerEdge;
             PolyLineSegment polyLineSegment = new PolyLineSegment(_points, true);
             PathGeometry myPathGeometry = new PathGeometry();
             PathFigure pf = new PathFigure();
@@ -490,18 +489,18 @@ namespace Guider
         public void Set(IMeta meta)
         {
             // meta must be an MCCB_BMA_EMMeta or the cast throws.
-            MCCB_BMA_EMMeta S = (MCCB_BMA_EMMeta)meta;
-            p.boxIn.Text = S.In;
-            p.boxIr.Text = S.Ir;
-            p.boxTr.Text = S.Tr;
-            p.boxIsd.Text = S.Isd;
-            p.boxTsd.Text = S.Tsd;
-            p.boxIi.Text = S.Ii;
-            data.CurrentStatus = S.CurrentStatus;
+            MCCB_BMA_EMMeta thisMeta = (MCCB_BMA_EMMeta)meta;
+            p.boxIn.Text = thisMeta.In;
+            p.boxIr.Text = thisMeta.Ir;
+            p.boxTr.Text = thisMeta.Tr;
+            p.boxIsd.Text = thisMeta.Isd;
+            p.boxTsd.Text = thisMeta.Tsd;
+            p.boxIi.Text = thisMeta.Ii;
+            data.CurrentStatus = thisMeta.CurrentStatus;
             // Boxes are filled first because initParasFromControls reads them.
             initParasFromControls();
             initCurve();
-            if (S.CurrentStatus == DataFormat.Status.Selected)
+            if (thisMeta.CurrentStatus == DataFormat.Status.Selected)
             {
                 BeSelected();
             }
@@ -511,10 +510,9 @@ namespace Guider
         {
             string parasString = string.Format("{0,-18}: In={1}A, Ir={2}In, Tr={3}E, Isd={4}Ir, Tsd={5}s, Ii={6}In",
                 alias, In, Ir, Tr, Isd, Tsd, Ii);
-            FormattedText parasText = new FormattedText(parasString,
+            return new FormattedText(parasString,
                 System.Globalization.CultureInfo.GetCultureInfo(MLang.MLanguage.CurrentLang),
                 FlowDirection.LeftToRight, new Typeface("Arial"), 18, Brushes.Black);
-            return parasText;
         }
 
         #endregion
@@ -526,18 +524,18 @@ namespace Guider
         /// </summary>
         private double longFunction(double Ir, double Tr, double i)
         {
-            double temp = -(Math.Log(1 - Math.Pow((1.15 * Ir / i), 2))) * Tr;
-            if (double.IsNaN(temp) || temp > 7200)
+            double result = -(Math.Log(1 - Math.Pow((1.15 * Ir / i), 2))) * Tr;
+            if (double.IsNaN(result) || result > 7200)
             {
                 return 7200;
             }
-            else if (temp < 0.01)
+            else if (result < 0.01)
             {
                 return 0.01;
             }
             else
             {
-                return temp;
+                return result;
             }
         }
         void initParasFromControls()

@@ -152,9 +152,9 @@ namespace Guider
             string Op = b.Content.ToString();
             // A button named like "Ir_Add" maps to the text box "boxIr"; the button's Content ("+"
             // or "-") is passed as the step direction.
-            string Name = "box" + b.Name.Split('_')[0];
-            TextBox box=p.grid.FindName(Name) as TextBox;
-            switch(Name)
+            string textBoxName = "box" + b.Name.Split('_')[0];
+            TextBox box=p.grid.FindName(textBoxName) as TextBox;
+            switch(textBoxName)
             {
                 case "boxIr":
                     box.Text = Tools.GetNext(double.Parse(box.Text), IrArray, Op).ToString();
@@ -167,11 +167,11 @@ namespace Guider
                     break;
                 case "boxTsd":
                     // OFF is translated to -1 for stepping and back again for display.
-                    string s = Tools.GetNext(double.Parse(box.Text == "OFF" ? "-1" : box.Text), TsdArray, Op).ToString();
-                    box.Text = s == "-1" ? "OFF" : s;
+                    string nextTsd = Tools.GetNext(double.Parse(box.Text == "OFF" ? "-1" : box.Text), TsdArray, Op).ToString();
+                    box.Text = nextTsd == "-1" ? "OFF" : nextTsd;
                     p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled =
                     p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = p.boxIsd.IsEnabled =
-                    p.boxI2t.IsEnabled = s == "-1" ? false : true;
+                    p.boxI2t.IsEnabled = nextTsd == "-1" ? false : true;
                     break;
                 case "boxI2t":             
                     // I2t is stepped as 1 (ON) or 0 (OFF).
@@ -300,9 +300,9 @@ namespace Guider
         public void initCurve()
         {
             PointCollection pc = new PointCollection();
-            Point tmpP1, tmpP2;
-            tmpP1 = new Point();
-            tmpP2 = new Point();
+            Point connectionStart, connectionEnd;
+            connectionStart = new Point();
+            connectionEnd = new Point();
             // initCurve converts the multiples into amperes and restores them at the end, so the
             // fields hold the panel's settings between calls.
             Ir = customizedIrA ? Ir : Ir * In; // All Unit in A
@@ -315,22 +315,22 @@ namespace Guider
             // The corner is where the long-delay band ends: Isd capped at 8*Ir when short delay is
             // on and Isd is not above Ii, otherwise Ii. Example: Ir=100 A, Isd=1000 A, Ii=1500 A
             // gives a corner of 800 A.
-            double __Corn = (Isd <= Ii) && (Tsd != -1) ? (Isd > 8 * Ir ? 8 * Ir : Isd) : Ii; // maxBorder
+            double corner = (Isd <= Ii) && (Tsd != -1) ? (Isd > 8 * Ir ? 8 * Ir : Isd) : Ii; // maxBorder
             // The band overlaps the corner by 20% when it ends at the instantaneous pickup and by
             // 15% when it ends at the short-delay pickup.
-            double __delta = __Corn == Ii ? 0.2 : 0.15;
+            double overlap = corner == Ii ? 0.2 : 0.15;
             // A log step spread over about 200 points between Ir and the corner; getDelta turns it
             // into a current increment that grows with the current.
-            double __kt = Math.Log10(__Corn / Ir) / 200;
-            double __Di = Tools.getDelta(__kt, Ir);
+            double logStep = Math.Log10(corner / Ir) / 200;
+            double dx = Tools.getDelta(logStep, Ir);
             // pc1 holds the lower (no-trip) edge and pc2 the upper (trip) edge. The loop runs past
-            // the corner up to 1.5 times it so the upper edge can reach (1+delta)*corner.
-            for (double i = 1.05 * Ir; i < 1.5 * __Corn; i += __Di)
+            // the corner up to 1.5 times it so the upper edge can reach (1+overlap)*corner.
+            for (double i = 1.05 * Ir; i < 1.5 * corner; i += dx)
             {
-                __Di = Tools.getDelta(__kt, i);
+                dx = Tools.getDelta(logStep, i);
                 // The lower edge uses 1.1 times the current and kt 0.8, and is clipped at 7200 s,
                 // the top of the chart.
-                if (i <= (1 - __delta) * __Corn && longFunction(Ir, Tr, i * 1.1, 0.8) < 7200)
+                if (i <= (1 - overlap) * corner && longFunction(Ir, Tr, i * 1.1, 0.8) < 7200)
                 {
                     // The lower edge never falls below 0.88 s, nor the upper edge below 1.32 s, so
                     // both edges stay apart near the corner.
@@ -338,14 +338,14 @@ namespace Guider
                     pc1.Add(new Point(i, val));
                 }
                 // The upper edge starts at 1.3*Ir, matching its first point at 7200 s.
-                if (i >= 1.3 * Ir && i <= (1 + __delta) * __Corn && longFunction(Ir, Tr, i * 0.9, 1.2) < 7200)
+                if (i >= 1.3 * Ir && i <= (1 + overlap) * corner && longFunction(Ir, Tr, i * 0.9, 1.2) < 7200)
                 {
                     double val = longFunction(Ir, Tr, i * 0.9, 1.2) < 1.32 ? 1.32 : longFunction(Ir, Tr, i * 0.9, 1.2);
                     pc2.Add(new Point(i, val));
                 }
             }
             // The short-delay band is widened by 30% for Tsd=0.1 and by 20% otherwise.
-            double __t = Tsd == 0.1 ? 0.3 : 0.2;
+            double tsdTolerance = Tsd == 0.1 ? 0.3 : 0.2;
 
             if (Isd < Ii && Tsd != -1)
             {
@@ -353,54 +353,54 @@ namespace Guider
                 // flat Tsd plateau. With I2t OFF they are flat steps at Tsd.
                 if (I2t == 1)  // Isd-t curve flat
                 {
-                    __kt = Math.Log10((8 * Ir + 1) / Isd) / 100;
-                    __Di = Tools.getDelta(__kt, Isd);
-                    for (double i = 0.85 * Isd; i <= 15 * Ir; i += __Di)
+                    logStep = Math.Log10((8 * Ir + 1) / Isd) / 100;
+                    dx = Tools.getDelta(logStep, Isd);
+                    for (double i = 0.85 * Isd; i <= 15 * Ir; i += dx)
                     {
-                        __Di = Tools.getDelta(__kt, i);
+                        dx = Tools.getDelta(logStep, i);
                         // The inverse-square part is drawn only while Isd is at most 8*Ir; the
                         // plateau points below cover the rest.
                         if (Isd > 8 * Ir) break;
                         // Caps each short-delay point at the long-delay time at the corner, so the
                         // band never steps upward.
-                        double validValue = longFunction(Ir, Tr, 0.85 * __Corn * 1.1, 0.8) > 0.88 ? longFunction(Ir, Tr, 0.85 * __Corn * 1.1, 0.8) : 0.88;
-                        if (i <= 6.8 * Ir && i < 0.8 * Ii && shortFunction(Ir, Tsd, i * 1.15, 1 - __t) <= validValue)
+                        double validValue = longFunction(Ir, Tr, 0.85 * corner * 1.1, 0.8) > 0.88 ? longFunction(Ir, Tr, 0.85 * corner * 1.1, 0.8) : 0.88;
+                        if (i <= 6.8 * Ir && i < 0.8 * Ii && shortFunction(Ir, Tsd, i * 1.15, 1 - tsdTolerance) <= validValue)
                         {
-                            pc1.Add(new Point(i, shortFunction(Ir, Tsd, i * 1.15, 1 - __t)));
+                            pc1.Add(new Point(i, shortFunction(Ir, Tsd, i * 1.15, 1 - tsdTolerance)));
                         }
-                        validValue = longFunction(Ir, Tr, 1.15 * __Corn * 0.9, 1.2) > 1.32 ? longFunction(Ir, Tr, 1.15 * __Corn * 0.9, 1.2) : 1.32;
-                        if (i >= 1.15 * __Corn && i <= 9.2 * Ir && shortFunction(Ir, Tsd, i * 0.85, 1 + __t) <= validValue
+                        validValue = longFunction(Ir, Tr, 1.15 * corner * 0.9, 1.2) > 1.32 ? longFunction(Ir, Tr, 1.15 * corner * 0.9, 1.2) : 1.32;
+                        if (i >= 1.15 * corner && i <= 9.2 * Ir && shortFunction(Ir, Tsd, i * 0.85, 1 + tsdTolerance) <= validValue
                             && i < 1.2 * Ii)
                         {
-                            pc2.Add(new Point(i, shortFunction(Ir, Tsd, i * 0.85, 1 + __t)));
+                            pc2.Add(new Point(i, shortFunction(Ir, Tsd, i * 0.85, 1 + tsdTolerance)));
                         }
                     }
                     // The flat plateau starts at 6.8*Ir and 9.2*Ir (the 8*Ir point plus or minus
                     // 15%) when that is below the instantaneous band.
                     if (8 * Ir <= Ii && Tsd != -1)
                     {
-                        double t = 6.8 * Ir < 0.8 * Ii ? 6.8 * Ir : 0.8 * Ii;
-                        pc1.Add(new Point(t, Tsd * (1 - __t)));
-                        pc2.Add(new Point(9.2 * Ir, Tsd * (1 + __t)));
-                        pc1.Add(new Point(0.8 * Ii, Tsd * (1 - __t)));
-                        pc2.Add(new Point(1.2 * Ii, Tsd * (1 + __t)));
+                        double plateauStart = 6.8 * Ir < 0.8 * Ii ? 6.8 * Ir : 0.8 * Ii;
+                        pc1.Add(new Point(plateauStart, Tsd * (1 - tsdTolerance)));
+                        pc2.Add(new Point(9.2 * Ir, Tsd * (1 + tsdTolerance)));
+                        pc1.Add(new Point(0.8 * Ii, Tsd * (1 - tsdTolerance)));
+                        pc2.Add(new Point(1.2 * Ii, Tsd * (1 + tsdTolerance)));
                     }
                 }
                 else  // Isd-t curve not flat
                 {
-                    pc1.Add(new Point(0.85 * Isd, Tsd * (1 - __t)));
-                    pc2.Add(new Point(1.15 * Isd, Tsd * (1 + __t)));
-                    pc1.Add(new Point(0.8 * Ii, Tsd * (1 - __t)));
-                    pc2.Add(new Point(1.2 * Ii, Tsd * (1 + __t)));
+                    pc1.Add(new Point(0.85 * Isd, Tsd * (1 - tsdTolerance)));
+                    pc2.Add(new Point(1.15 * Isd, Tsd * (1 + tsdTolerance)));
+                    pc1.Add(new Point(0.8 * Ii, Tsd * (1 - tsdTolerance)));
+                    pc2.Add(new Point(1.2 * Ii, Tsd * (1 + tsdTolerance)));
                 }
             }
             else if (8 * Ir < Ii && Tsd != -1)
             {
-                double t = 6.8 * Ir < 0.8 * Ii ? 6.8 * Ir : 0.8 * Ii;
-                pc1.Add(new Point(t, Tsd * (1 - __t)));
-                pc2.Add(new Point(9.2 * Ir, Tsd * (1 + __t)));
-                pc1.Add(new Point(0.8 * Ii, Tsd * (1 - __t)));
-                pc2.Add(new Point(1.2 * Ii, Tsd * (1 + __t)));
+                double plateauStart = 6.8 * Ir < 0.8 * Ii ? 6.8 * Ir : 0.8 * Ii;
+                pc1.Add(new Point(plateauStart, Tsd * (1 - tsdTolerance)));
+                pc2.Add(new Point(9.2 * Ir, Tsd * (1 + tsdTolerance)));
+                pc1.Add(new Point(0.8 * Ii, Tsd * (1 - tsdTolerance)));
+                pc2.Add(new Point(1.2 * Ii, Tsd * (1 + tsdTolerance)));
             }
             // Both edges end in the instantaneous region: the lower edge at 0.05 s from 0.8*Ii and
             // the upper edge at 0.1 s from 1.2*Ii, running out to 100000 A.
@@ -420,9 +420,9 @@ namespace Guider
             for (int i = 0; i < pc1.Count; i++)
             {
                 Point p1 = pc1[i];
-                double kk = (Math.Log10(p1.X) * CoordSys[2]) + CoordSys[0];
-                double kk1 = CoordSys[1] - (Math.Log10(pc1[i].Y) + 2) * CoordSys[3];
-                pc1[i] = new Point(kk, kk1);
+                double x = (Math.Log10(p1.X) * CoordSys[2]) + CoordSys[0];
+                double y = CoordSys[1] - (Math.Log10(pc1[i].Y) + 2) * CoordSys[3];
+                pc1[i] = new Point(x, y);
             }
 
             // Turns the values back into multiples (Isd per Ir, Ir and Ii per In) so the panel and
@@ -431,10 +431,10 @@ namespace Guider
             Ir = customizedIrA ? Ir : Ir / In;
             Ii = Ii / In;
             // pc1 must hold at least 30 points here, or this index throws.
-            tmpP1 = pc1[rand.Next(10, 30)];
+            connectionStart = pc1[rand.Next(10, 30)];
             // The leader line gets a random length and direction and always points downward from a
             // random point on the band.
-            tmpP2 = new Point(tmpP1.X + rand.Next(30, 100) * ((rand.Next() % 2 == 0) ? 1 : -1), tmpP1.Y + rand.Next(10, 80));//生成斜率
+            connectionEnd = new Point(connectionStart.X + rand.Next(30, 100) * ((rand.Next() % 2 == 0) ? 1 : -1), connectionStart.Y + rand.Next(10, 80));//生成斜率
 
             pc = pc1;
             var polyLineSegment = new PolyLineSegment(pc, true); // pc 是 PointCollection
@@ -446,10 +446,10 @@ namespace Guider
             data.MainCurve.Data = pathGeometry;
 
             //引导线
-            data.ConnectionLine.X1 = tmpP1.X;
-            data.ConnectionLine.Y1 = tmpP1.Y;
-            data.ConnectionLine.X2 = tmpP2.X;
-            data.ConnectionLine.Y2 = tmpP2.Y;
+            data.ConnectionLine.X1 = connectionStart.X;
+            data.ConnectionLine.Y1 = connectionStart.Y;
+            data.ConnectionLine.X2 = connectionEnd.X;
+            data.ConnectionLine.Y2 = connectionEnd.Y;
         }
 
 
@@ -477,23 +477,23 @@ namespace Guider
         public void Set(IMeta meta)
         {
             // Throws if the meta came from another curve type.
-            MCCB_BMEMeta meta1 = (MCCB_BMEMeta)meta;
-            p.boxIn.Text = meta1.In;
-            p.boxIr.Text = meta1.Ir;
-            p.boxTr.Text = meta1.Tr;
-            p.boxIsd.Text = meta1.Isd;
-            p.boxTsd.Text = meta1.Tsd;
-            p.boxI2t.Text = meta1.I2t;
-            p.boxIi.Text = meta1.Ii;
+            MCCB_BMEMeta thisMeta = (MCCB_BMEMeta)meta;
+            p.boxIn.Text = thisMeta.In;
+            p.boxIr.Text = thisMeta.Ir;
+            p.boxTr.Text = thisMeta.Tr;
+            p.boxIsd.Text = thisMeta.Isd;
+            p.boxTsd.Text = thisMeta.Tsd;
+            p.boxI2t.Text = thisMeta.I2t;
+            p.boxIi.Text = thisMeta.Ii;
             // As in initPanel, a restored Tsd of OFF disables the Isd and I2t controls.
             p.Isd_Add.IsEnabled = p.Isd_Reduce.IsEnabled =
             p.I2t_Add.IsEnabled = p.I2t_Reduce.IsEnabled = p.boxIsd.IsEnabled =
-            p.boxI2t.IsEnabled = meta1.Tsd != "OFF";
+            p.boxI2t.IsEnabled = thisMeta.Tsd != "OFF";
 
-            data.CurrentStatus = meta1.CurrentStatus;
+            data.CurrentStatus = thisMeta.CurrentStatus;
             initParasFromControls();
             initCurve();
-            if (meta1.CurrentStatus == Status.Selected)
+            if (thisMeta.CurrentStatus == Status.Selected)
             {
                 BeSelected();
             }
