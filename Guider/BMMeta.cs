@@ -2,7 +2,7 @@ using System;
 namespace Guider
 {
     /// <summary>
-    /// saved_curves.xml中的一个部件
+    /// 保存的 .sh 文件中的一个部件
     /// </summary>
     [Serializable]
     struct BMMeta : IMeta
