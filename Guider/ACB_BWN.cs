@@ -349,9 +349,9 @@ namespace Guider
             PointCollection outPoints1 = new PointCollection(), outPoints2 = new PointCollection();
 
             // Ir and Isd arrive as multiples (Ir of In, Isd of Ir) and are turned into amperes
-            // here; lines 468-470 undo this in reverse order, so both blocks must stay paired or
-            // repeated redraws compound the scaling. Example: In=1000, Ir=0.8, Isd=4 gives Ir=800
-            // A, Isd=3200 A.
+            // here; the divisions after the outline undo this in reverse order, so both blocks
+            // must stay paired or repeated redraws compound the scaling. Example: In=1000,
+            // Ir=0.8, Isd=4 gives Ir=800 A, Isd=3200 A.
             Ir = Ir * In;
             Isd = Isd * Ir;
             // Ii of -1 (OFF) becomes -In here, which is why the instantaneous test below compares
@@ -412,8 +412,8 @@ namespace Guider
                     {
                         d1 = Tools.getDelta(h1, ii1);
                         double t1 = shortFunction(Ir, 0.9 * Tsd, 1.1 * ii1);
-                        // The fast edge of the I2t curve stops at 9*Ir, and the flat part from
-                        // line 386 takes over from there.
+                        // The fast edge of the I2t curve stops at 9*Ir, and the flat part added
+                        // after this loop takes over from there.
                         if (ii1 < 9 * Ir)
                             highDCurve.Add(new Point(ii1, t1));
                         if (ii1 > 1.1 * Isd)
