@@ -255,7 +255,7 @@ namespace Guider
                 myPoints[i] = new Point(x, y);
             }
 
-            List<Point> controlPoints = new List<Point>();
+            List<Point> ctrlPoints = new List<Point>();
             for (int n = 0; n < myPoints.Count; n++)//控制点集合
             {
                 Point _p1 = new Point();
@@ -275,8 +275,8 @@ namespace Guider
                 // overshoot between points.
                 _p1 = mul(add(_p1, _pDiff), myPoints[n], 0.6);
                 _p2 = mul(add(_p2, _pDiff), myPoints[n], 0.6);
-                controlPoints.Add(_p1);
-                controlPoints.Add(_p2);
+                ctrlPoints.Add(_p1);
+                ctrlPoints.Add(_p2);
             }
 
             //points used to draw
@@ -291,10 +291,10 @@ namespace Guider
                 // path is a Bezier again.
                 if (i <= fromWhich || i >= fromWhich + 7)
                 {
-                    // controlPoints holds two control points per point, so the segment ending at
-                    // point i uses the outgoing control of point i−1 (controlPoints[2i−1]) and the
-                    // incoming control of point i (controlPoints[2i]).
-                    BezierSegment bs = new BezierSegment(controlPoints[i * 2 - 1], controlPoints[i * 2], myPoints[i], true);
+                    // ctrlPoints holds two control points per point, so the segment ending at
+                    // point i uses the outgoing control of point i−1 (ctrlPoints[2i−1]) and the
+                    // incoming control of point i (ctrlPoints[2i]).
+                    BezierSegment bs = new BezierSegment(ctrlPoints[i * 2 - 1], ctrlPoints[i * 2], myPoints[i], true);
                     bs.IsSmoothJoin = true;
                     pf.Segments.Add(bs);
                 }

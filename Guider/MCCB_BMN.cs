@@ -534,10 +534,10 @@ namespace Guider
 
 
 
-            List<Point> controlPoints = new List<Point>();
+            List<Point> ctrlPoints = new List<Point>();
             // Each point gets two Bezier control points. They are the midpoints to its neighbours,
             // shifted so that their centre sits on the point and then pulled 60% of the way toward
-            // it. controlPoints therefore holds 2*Count entries, and the segment into point i
+            // it. ctrlPoints therefore holds 2*Count entries, and the segment into point i
             // uses entries 2i-1 and 2i.
             for (int i = 0; i < points.Count; i++)
             {
@@ -550,8 +550,8 @@ namespace Guider
                 p_0 = mul(add(p_0, p_s), points[i], 0.6);
                 p_1 = mul(add(p_1, p_s), points[i], 0.6);
 
-                controlPoints.Add(p_0);
-                controlPoints.Add(p_1);
+                ctrlPoints.Add(p_0);
+                ctrlPoints.Add(p_1);
             }
 
             PathFigure pf = new PathFigure();
@@ -565,7 +565,7 @@ namespace Guider
                 // the next point drawn.
                 if (i <= keypoints[0] || i >= keypoints[7])
                 {
-                    BezierSegment bs = new BezierSegment(controlPoints[i * 2 - 1], controlPoints[i * 2], points[i], true);
+                    BezierSegment bs = new BezierSegment(ctrlPoints[i * 2 - 1], ctrlPoints[i * 2], points[i], true);
                     bs.IsSmoothJoin = true;
                     pf.Segments.Add(bs);
                 }
